@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.IO;
 using RestSharp;
+using DataFormat = RestSharp.DataFormat;
 using Newtonsoft.Json.Linq;
 using EasyPay.JsonModel;
 using System.Windows.Navigation;

@@ -16,7 +16,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using HandyControl.Controls;
 using HandyControl.Tools.Extension;
-using NetPowAnalysis_Unite;
+using NetPowAnalysisUnite;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -155,7 +155,7 @@ namespace EasyPay.ViewModel
         /// Compares the current time against a fixed cutoff that Convert.ToDateTime parses with the
         /// current culture, and always gives false on win32.
         /// </summary>
-        public bool IsDisplayNewYear => DateTime.Now < Convert.ToDateTime("2022/10/1 00:00:00") && UserAccountHelper.CurrentPlatform != Platform.win32;
+        public bool IsDisplayNewYear => DateTime.Now < Convert.ToDateTime("2022/10/1 00:00:00") && UserAccountHelper.DefaultAccount.CurrentPlatform != Platform.win32;
         #region 命令
 
         public RelayCommand OnCloseCommand { get; set; }
@@ -282,7 +282,7 @@ namespace EasyPay.ViewModel
                     // The SDK login path converts the SDK's login status to a bool for
                     // AutoLoginAsync. Other paths show the UserLogin dialog in the Main host and
                     // await its bool result.
-                    var isGuest = LyHelper.LYSDKGetLoginStatus();
+                    var isGuest = EvritraHelper.GetLoginStatus();
                     result = await UserAccountHelper.DefaultAccount.AutoLoginAsync(Convert.ToBoolean(isGuest));
                 }
                 else

@@ -108,7 +108,7 @@ namespace EasyPay.ViewModel
             CloseAction?.Invoke();
             // 关闭弹层刷新个人信息页面状态
             await UserAccountHelper.DefaultAccount.GetUserInfo(false);
-            BaseUserAccount userAccount = UserAccountHelper.DefaultAccount;
+            BaseUserAccount userAccount = (BaseUserAccount)UserAccountHelper.DefaultAccount;
             // 购买之后
             if (UserAccountHelper.DefaultAccount.User.IsVIP)
             {
