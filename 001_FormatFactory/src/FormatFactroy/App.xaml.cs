@@ -10,7 +10,7 @@ using FormatFactory.Lang;
 using FormatFactory.Properties;
 using FormatFactory.Utility;
 using GalaSoft.MvvmLight.Threading;
-using BelviLixAnalysisUnite;
+using NetPowAnalysisUnite;
 using System;
 using System.Data;
 using System.Diagnostics;
@@ -81,12 +81,16 @@ namespace FormatFactroy
 
             base.OnStartup(e);
             AddExceptionAnalysis();
-            FFMpegCore.FFMpegOptions.Options.RootDirectory = "";
+            FFMpegCore.GlobalFFOptions.Configure(new FFMpegCore.FFOptions { BinaryFolder = "" });
             string aa = BelviLixPackageChanne.ToString();
             // The channel enum goes to its name and back to the same member, and its integer value
             // is stored under ChannelName in AppDomain data.
             DataServicesPlatform belviLixPackageChanne = (DataServicesPlatform)Enum.Parse(typeof(DataServicesPlatform), aa);
             AppDomain.CurrentDomain.SetData("ChannelName", (int)belviLixPackageChanne);
+            // Account library setup; the app IDs and keys are placeholders for the real ones.
+            EasyPay.UserAccountHelper.Initialize("YOUR_WECHAT_APPID", "YOUR_WECHAT_SECRET", "YOUR_ALIPAY_APPID", "windows.torlavex.fullformatconverter", "YOUR_AUTH_KEY", PackageVesion.ToString(3), Settings.Default.FirstInstallTime, BelviLixPackageChanne.ToString(), EasyPay.Enums.LoginWay.Web);
+            // Restores a saved login in the background; not awaited.
+            EasyPay.UserAccountHelper.DefaultAccount.DefaultUserLoginAsync();
             LanguageHelper.LoadLanguage();//加载多语言
         }
 
@@ -112,7 +116,7 @@ namespace FormatFactroy
 
             // The launch is reported before any exception hook below is attached, so a failure
             // here reaches none of them.
-            BelviLixAnalysisUnite.BelviLixAnalysisManager.ReportAppLaunch("windows.torlavex.fullformatconverter", PackageVesion.ToString(3), BelviLixPackageChanne, Convert.ToInt64(FirstInstallTime), UPdateTime, "FullFormatConverter",false ,true);
+            NetPowAnalysisUnite.BelviLixAnalysisManager.ReportAppLaunch("windows.torlavex.fullformatconverter", PackageVesion.ToString(3), BelviLixPackageChanne, Convert.ToInt64(FirstInstallTime), UPdateTime, "FullFormatConverter",false ,true);
             DispatcherUnhandledException += App_DispatcherUnHandledException;
             TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
             // ValueBase.LoadData runs after the dispatcher and task hooks are attached but before
@@ -154,7 +158,7 @@ namespace FormatFactroy
                 {
                     exception = new Exception(e.ExceptionObject?.ToString());
                 }
-                BelviLixAnalysisUnite.BelviLixAnalysisManager.ReportException(exception);
+                NetPowAnalysisUnite.BelviLixAnalysisManager.ReportException(exception);
             }
             catch (Exception)
             {
@@ -171,7 +175,7 @@ namespace FormatFactroy
                 // Marking it observed stops the runtime's unobserved-exception policy from
                 // escalating it.
                 e.SetObserved();
-                BelviLixAnalysisUnite.BelviLixAnalysisManager.ReportException(e.Exception);
+                NetPowAnalysisUnite.BelviLixAnalysisManager.ReportException(e.Exception);
             }
             catch (Exception)
             {
@@ -185,7 +189,7 @@ namespace FormatFactroy
                 // Setting Handled keeps the app running after a UI-thread exception; if reporting
                 // throws, CloseApp runs instead.
                 e.Handled = true;
-                BelviLixAnalysisUnite.BelviLixAnalysisManager.ReportException(e.Exception);
+                NetPowAnalysisUnite.BelviLixAnalysisManager.ReportException(e.Exception);
             }
             catch
             {

@@ -3,7 +3,6 @@
  * dg_Drop passes each one in order to the AudioConvertViewModel.
  */
 using FFMpegCore;
-using Infrastructure.Config;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

@@ -22,6 +22,8 @@ namespace FormatFactory.View
             this.InitializeComponent();
             // 在此点下面插入创建对象所需的代码。
             this.Closed += ComplaintWindow_Closed;
+            // Registers this window with the view model, which then reads and writes its controls.
+            Loaded += (s, e) => ViewModel.ViewModelLocator.Instance.Complaints.ComplaintLoadedCommand.Execute(this);
         }
 
         /// <summary>

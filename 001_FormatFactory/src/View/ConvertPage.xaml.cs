@@ -3,7 +3,6 @@
  * and dg_Drop passes each one in order to the ConvertPageViewModel.
  */
 using FFMpegCore;
-using Infrastructure.Config;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;

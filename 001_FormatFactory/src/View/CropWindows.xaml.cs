@@ -899,7 +899,7 @@ namespace FormatFactory.View
                     {
                         // The int casts truncate toward zero, so the crop can be up to one pixel
                         // smaller than the scaled selection.
-                        Picture.Crop(new ImageMagick.MagickGeometry((int)(Canvas.GetLeft(SelectGrid) * scaleWidth), (int)(Canvas.GetTop(SelectGrid) * scaleHeight), (int)(SelectGrid.ActualWidth * scaleWidth), (int)(SelectGrid.ActualHeight * scaleHeight)));
+                        Picture.Crop(new ImageMagick.MagickGeometry((int)(Canvas.GetLeft(SelectGrid) * scaleWidth), (int)(Canvas.GetTop(SelectGrid) * scaleHeight), (uint)(SelectGrid.ActualWidth * scaleWidth), (uint)(SelectGrid.ActualHeight * scaleHeight)));
                         // Trailing underscores are trimmed before "_" plus the crop size is
                         // appended, so "photo_" yields "photo_400x200" and not a doubled
                         // underscore.
@@ -925,7 +925,7 @@ namespace FormatFactory.View
                         Gif.Coalesce();
                         foreach (var Picture in Gif)
                         {
-                            Picture.Crop(new ImageMagick.MagickGeometry((int)(Canvas.GetLeft(SelectGrid) * scaleWidth), (int)(Canvas.GetTop(SelectGrid) * scaleHeight), (int)(SelectGrid.ActualWidth * scaleWidth), (int)(SelectGrid.ActualHeight * scaleHeight)));
+                            Picture.Crop(new ImageMagick.MagickGeometry((int)(Canvas.GetLeft(SelectGrid) * scaleWidth), (int)(Canvas.GetTop(SelectGrid) * scaleHeight), (uint)(SelectGrid.ActualWidth * scaleWidth), (uint)(SelectGrid.ActualHeight * scaleHeight)));
                         }
                         var onlyFileName = filename.TrimEnd('_');
                         // Animated output keeps the source file's extension.

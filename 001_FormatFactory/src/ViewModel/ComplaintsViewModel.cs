@@ -28,10 +28,9 @@ using FFmpegTool;
 using Application = System.Windows.Application;
 using Newtonsoft.Json.Linq;
 using CommonServiceLocator;
-using BelviLixAnalysisUnite;
+using NetPowAnalysisUnite;
 using EasyPay;
 using EasyPay.Tool;
-using Infrastructure.Websocket;
 
 namespace FormatFactory.ViewModel
 {
