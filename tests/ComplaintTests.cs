@@ -2,45 +2,39 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
-using System.Text;
-using System.Threading.Tasks;
 using FormatFactory.Helper;
 using FormatFactoryModel;
 using ImageMagick;
+using Newtonsoft.Json;
 using Xunit;
 
 public class ComplaintTests
 {
-    static readonly Dictionary<string, object> Fields = new Dictionary<string, object> { ["phoneNo"] = "13800000000", ["reasons"] = "too slow" };
+    static readonly Dictionary<string, object> Fields = new Dictionary<string, object> { ["phoneNo"] = "13800000000", ["reasons"] = "转换太慢" };
 
-    [Fact]
-    public async Task MultipartRequestSendsFieldsAndPhoto()
+    /// <summary>Starts the pay and complaint stand-in on a free 127.0.0.1 port.</summary>
+    internal static ServiceStandIn.Server StartStandIn(string complaintFolder)
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
-        var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        using var listener = new HttpListener();
-        listener.Prefixes.Add(url);
-        listener.Start();
+        return new ServiceStandIn.Server(port, complaintFolder);
+    }
+
+    [Fact]
+    public void MultipartRequestSendsFieldsAndPhoto()
+    {
+        var dir = AudioConversionTests.TempDir();
+        using var server = StartStandIn(dir);
         var photo = new PhotoInfo { FileName = "shot.png", BinaryData = new byte[] { 0, 1, 2, 250, 255 } };
 
-        var reply = Task.Run(new MultipartRequest(url, Fields, new List<PhotoInfo> { photo }).run);
-        var context = await listener.GetContextAsync();
-        var body = new MemoryStream();
-        context.Request.InputStream.CopyTo(body);
-        var text = Encoding.Latin1.GetString(body.ToArray());
-        var answer = Encoding.UTF8.GetBytes("{\"code\":200}");
-        context.Response.OutputStream.Write(answer);
-        context.Response.Close();
+        var reply = new MultipartRequest(server.Address + "/Statistics_branch/api/saveUserComplaints", Fields, new List<PhotoInfo> { photo }).run();
 
-        Assert.Equal("POST", context.Request.HttpMethod);
-        Assert.StartsWith("multipart/form-data; boundary=", context.Request.ContentType);
-        foreach (var field in Fields)
-            Assert.Contains($"name=\"{field.Key}\"\r\n\r\n{field.Value}\r\n", text);
-        Assert.Contains("filename=\"shot.png\"", text);
-        Assert.Contains(Encoding.Latin1.GetString(photo.BinaryData), text);
-        Assert.Equal("{\"code\":200}", await reply);
+        Assert.Equal("{\"code\":200}", reply);
+        var saved = Assert.Single(Directory.GetDirectories(dir));
+        Assert.Equal(Fields, JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(Path.Combine(saved, "complaint.json"))));
+        Assert.Equal(photo.BinaryData, File.ReadAllBytes(Path.Combine(saved, "shot.png")));
 
         var failed = new MultipartRequest("http://127.0.0.1:1/", Fields, new List<PhotoInfo>()).run();
         Assert.False(string.IsNullOrEmpty(failed));

@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading.Tasks;
 using EasyPay;
+using EasyPay.LySdk;
 using EasyPay.Tool;
 using NetPowAnalysisUnite;
 using Xunit;
@@ -40,5 +43,29 @@ public class EasyPayTests
         Assert.Null(localData.GetValue("UserInfo"));
         Assert.Null(account.User);
         Assert.Equal(LoginStatus.Fail, account.CurrentLoginStatus);
+    }
+
+    [Fact]
+    public async Task SavedLoginIsRestoredAndPlansLoadFromThePayService()
+    {
+        using var server = ComplaintTests.StartStandIn(AudioConversionTests.TempDir());
+        EasyPay.Properties.Settings.Default["PayServiceBaseUrl"] = server.Address;
+        LyUserInfo.Instance.EvritraID = "42";
+        var first = new NationUserAccount();
+        Assert.True(await first.GetUserInfo(true));
+        LyUserInfo.Instance.EvritraID = null;
+
+        var account = new NationUserAccount();
+        Assert.True(await account.DefaultUserLoginAsync());
+        Assert.Equal((LoginStatus.Suc, false, "LX-42"), (account.CurrentLoginStatus, account.User.IsVIP, account.User.UserName));
+        Assert.True(await account.GetAllPrivilegeItem());
+        Assert.Equal(new[] { "0320", "0321", "0323" }, account.Privileges.Select(v => v.Key));
+        Assert.Equal((88.0, "88", 13), (account.Privileges[0].DigitalPrice, account.Privileges[0].Price, account.Privileges[0].VIPType));
+
+        LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("token", "never-issued");
+        var stranger = new NationUserAccount();
+        Assert.False(await stranger.DefaultUserLoginAsync());
+        Assert.Equal(LoginStatus.Fail, stranger.CurrentLoginStatus);
+        Assert.Null(stranger.User);
     }
 }

@@ -16,6 +16,6 @@ namespace EasyPay
         /// <summary>
         /// 联想SDK版下单地址
         /// </summary>
-        public static string CreatePaymentUrl = "https://pay.paysite.example/appPay/api/evritra/order/createPayment";
+        public static string CreatePaymentUrl = Properties.Settings.Default.PayServiceBaseUrl + "/appPay/api/evritra/order/createPayment";
     }
 }

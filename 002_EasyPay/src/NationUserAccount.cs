@@ -121,7 +121,7 @@ namespace EasyPay
                 if (!string.IsNullOrEmpty(accessToken))
                 {
                     var requestModel = LantanexJsonModel.GetUserTokenLoginModel(accessToken);
-                    var request = new RestRequest("https://pay.paysite.example/appPay/api/user/info/tokenLogin", Method.POST, DataFormat.Json);
+                    var request = new RestRequest(Properties.Settings.Default.PayServiceBaseUrl + "/appPay/api/user/info/tokenLogin", Method.POST, DataFormat.Json);
                     request.AddJsonBody(requestModel);
                     var result = this.restClient.Post<LantanexWrapUserInfoJsonModel>(request);
                     if (IsResultOK(result))
@@ -301,7 +301,7 @@ namespace EasyPay
             {
                 CurrentLPrivilegeStatus = PrivilegeStatus.Loading;
                 var requestModel = LantanexJsonModel.GetPriceItemModel(priceIds);
-                var request = new RestRequest("https://pay.paysite.example/appPay/api/pay/price/getPrice", Method.POST, DataFormat.Json);
+                var request = new RestRequest(Properties.Settings.Default.PayServiceBaseUrl + "/appPay/api/pay/price/getPrice", Method.POST, DataFormat.Json);
                 request.AddJsonBody(requestModel);
                 var result = this.restClient.Post<LantanexWrapPrivilegeJsonModel>(request);
                 if (IsResultOK(result))
@@ -372,7 +372,7 @@ namespace EasyPay
 
         protected bool GetUserInfo(LantanexJsonModel lantanexJsonModel)
         {
-            var request = new RestRequest("https://pay.paysite.example/appPay/api/user/info/threePartiesLogin", Method.POST, DataFormat.Json);
+            var request = new RestRequest(Properties.Settings.Default.PayServiceBaseUrl + "/appPay/api/user/info/threePartiesLogin", Method.POST, DataFormat.Json);
             request.AddJsonBody(lantanexJsonModel);
             var result = this.restClient.Post<LantanexWrapUserInfoJsonModel>(request);
             if (IsResultOK(result))
@@ -459,13 +459,13 @@ namespace EasyPay
             if (userAccountType == LoginType.Wechat)
             {
                 requestModel.attach = installTime;
-                url = "https://pay.paysite.example/appPay/api/weixin/order/getQrCode";
+                url = Properties.Settings.Default.PayServiceBaseUrl + "/appPay/api/weixin/order/getQrCode";
             }
             else
             {
                 requestModel.body = installTime;
 
-                url = "https://pay.paysite.example/appPay/api/alipay/order/getQrCode";
+                url = Properties.Settings.Default.PayServiceBaseUrl + "/appPay/api/alipay/order/getQrCode";
             }
             var request1 = new RestRequest(url, Method.POST, DataFormat.Json);
             request1.AddJsonBody(requestModel);

@@ -41,5 +41,19 @@ namespace FormatFactory.Properties
                 this["FirstInstallTime"] = value;
             }
         }
+
+        /// <summary>
+        /// 投诉服务地址
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DebuggerNonUserCode]
+        [DefaultSettingValue("https://feedback.example/Statistics_branch/api/saveUserComplaints")]
+        public string ComplaintsUrl
+        {
+            get
+            {
+                return (string)this["ComplaintsUrl"];
+            }
+        }
     }
 }

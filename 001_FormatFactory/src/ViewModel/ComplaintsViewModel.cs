@@ -54,9 +54,9 @@ namespace FormatFactory.ViewModel
         /// </summary>
         private static int PhotoLimit = 1;
         /// <summary>
-        /// Endpoint that receives the multipart complaint request.
+        /// Endpoint that receives the multipart complaint request, from the ComplaintsUrl setting.
         /// </summary>
-        private const string Complaints_URL = "https://feedback.example/Statistics_branch/api/saveUserComplaints";
+        private static string Complaints_URL => FormatFactory.Properties.Settings.Default.ComplaintsUrl;
 
         public ObservableCollection<PhotoInfo> Photos { get; set; } = new ObservableCollection<PhotoInfo>();
         /// <summary>

@@ -35,5 +35,19 @@ namespace EasyPay.Properties
                 this["NotRemindAgain"] = value;
             }
         }
+
+        /// <summary>
+        /// 支付服务地址: the pay service's base address, to which the account appends each call's path
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DebuggerNonUserCode]
+        [DefaultSettingValue("https://pay.paysite.example")]
+        public string PayServiceBaseUrl
+        {
+            get
+            {
+                return (string)this["PayServiceBaseUrl"];
+            }
+        }
     }
 }
