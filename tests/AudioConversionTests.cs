@@ -7,19 +7,20 @@ using System.Threading.Tasks;
 using EasyPay.Tool;
 using FFmpegTool;
 using FormatFactory.ViewModel;
+using FormatFactoryModel;
 using Xunit;
 
 public class AudioConversionTests
 {
     internal static string TempDir() => Directory.CreateTempSubdirectory("ff").FullName;
 
-    /// <summary>Makes a sine WAV of the given length with the ffmpeg on PATH.</summary>
-    internal static string MakeTone(string dir, int seconds)
+    /// <summary>Makes a sine tone of the given length with the ffmpeg on PATH, a 44.1 kHz WAV unless told.</summary>
+    internal static string MakeTone(string dir, int seconds, string name = "tone.wav", int sampleRate = 44100)
     {
-        var wav = Path.Combine(dir, "tone.wav");
-        using (var ffmpeg = Process.Start("ffmpeg", $"-v error -y -f lavfi -i sine=duration={seconds} \"{wav}\""))
+        var file = Path.Combine(dir, name);
+        using (var ffmpeg = Process.Start("ffmpeg", $"-v error -y -f lavfi -i sine=duration={seconds}:sample_rate={sampleRate} \"{file}\""))
             ffmpeg.WaitForExit();
-        return wav;
+        return file;
     }
 
     /// <summary>
@@ -29,32 +30,35 @@ public class AudioConversionTests
     static AudioConvertViewModel NewViewModel() => (AudioConvertViewModel)RuntimeHelpers.GetUninitializedObject(typeof(AudioConvertViewModel));
 
     [Fact]
-    public async Task WavIsProbedAndConvertedToMp3()
+    public async Task HighSampleRateFlacIsProbedAndConvertedToMp3()
     {
         var dir = TempDir();
-        var wav = MakeTone(dir, 2);
-        var info = FFmpegHelper.GetVideoMsg(wav);
+        var flac = MakeTone(dir, 2, "tone.flac", 96000);
+        Assert.NotEqual(MediaInfo.VideoStateInFFmepg.NotExec, new MediaInfo().StateInFFmepg);
+        var info = FFmpegHelper.GetVideoMsg(flac);
         Assert.True(info.IsValidMediaFile && info.IsLoaded && info.IsConvertAudio);
-        Assert.Equal(("pcm_s16le", 44100, 44100), (info.AudioCodec, info.AudioSampleRate, info.ConvertAudioSampleRate));
+        Assert.Equal(("flac", 96000, 0, MediaInfo.VideoStateInFFmepg.NotExec), (info.AudioCodec, info.AudioSampleRate, info.ConvertAudioSampleRate, info.StateInFFmepg));
         Assert.InRange(info.Duration.TotalSeconds, 1.9, 2.1);
 
         var progress = new ConcurrentQueue<TimeSpan>();
         Action<TimeSpan> onProgress = progress.Enqueue;
         FFmpegHelper.OnProcessChanged += onProgress;
         var target = Path.Combine(dir, "tone." + info.ConvertAudioFormat.Name);
-        var converted = await FFmpegHelper.ConvertToAudioFormat(wav, target, info.ConvertAudioFormat.Name, info.ConvertAudioDecodeFormat, info.ConvertAudioSampleRate);
+        var converted = await FFmpegHelper.ConvertToAudioFormat(flac, target, info.ConvertAudioFormat.Name, info.ConvertAudioDecodeFormat, info.ConvertAudioSampleRate);
         FFmpegHelper.OnProcessChanged -= onProgress;
 
         Assert.True(converted);
         Assert.NotEmpty(progress);
         var output = FFmpegHelper.GetVideoMsg(target);
         Assert.Equal("mp3", output.AudioCodec);
+        Assert.InRange(output.AudioSampleRate, 8000, 48000);
         Assert.InRange(output.Duration.TotalSeconds, 1.9, 2.2);
 
         var text = Path.Combine(dir, "note.mp3");
         File.WriteAllText(text, "not audio");
         Assert.False(FFmpegHelper.GetVideoMsg(text).IsValidMediaFile);
         Assert.False(await FFmpegHelper.ConvertToAudioFormat(text, Path.Combine(dir, "bad.wav"), "wav", null, 0));
+        Assert.False(File.Exists(Path.Combine(dir, "bad.wav")));
     }
 
     [Fact]
@@ -62,10 +66,12 @@ public class AudioConversionTests
     {
         var dir = TempDir();
         var wav = MakeTone(dir, 300);
-        var run = FFmpegHelper.ConvertToAudioFormat(wav, Path.Combine(dir, "long.mp3"), "mp3", "libmp3lame", 44100);
+        var target = Path.Combine(dir, "long.mp3");
+        var run = FFmpegHelper.ConvertToAudioFormat(wav, target, "mp3", "libmp3lame", 44100);
         await Task.Delay(300);
         FFmpegHelper.AudioConverterStopCallBack();
         Assert.False(await run);
+        Assert.False(File.Exists(target));
         Directory.Delete(dir, true);
     }
 

@@ -46,7 +46,8 @@ namespace FormatFactory
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            ViewModel.ViewModelLocator.Instance.Navigation.NavigateTo("AudioConverter");
+            // The files the program was started with, without the program itself.
+            ViewModel.ViewModelLocator.Instance.Navigation.NavigateTo("AudioConverter", System.Environment.GetCommandLineArgs().Skip(1).ToArray());
         }
 
         /// <summary>

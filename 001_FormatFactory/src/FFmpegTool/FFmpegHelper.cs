@@ -28,8 +28,8 @@ namespace FFmpegTool
 
         /// <summary>
         /// Never throws: a file ffprobe cannot read comes back with IsValidMediaFile false. A readable
-        /// file comes back loaded and set to convert to the first audio format at its own sample
-        /// rate, so Convert can take it as it is.
+        /// file comes back loaded, NotExec and set to convert to the first audio format, with the
+        /// sample rate left to ffmpeg, so Convert can take it as it is.
         /// </summary>
         public static MediaInfo GetVideoMsg(string path)
         {
@@ -48,7 +48,6 @@ namespace FFmpegTool
                 mediaInfo.AudioSampleRate = analysis.PrimaryAudioStream?.SampleRateHz ?? 0;
                 mediaInfo.IsConvertAudio = true;
                 mediaInfo.ConvertAudioFormat = MediaInfo.AudioFormatList[0];
-                mediaInfo.ConvertAudioSampleRate = mediaInfo.AudioSampleRate;
                 mediaInfo.IsValidMediaFile = true;
             }
             catch (Exception)
@@ -56,6 +55,7 @@ namespace FFmpegTool
                 mediaInfo.IsValidMediaFile = false;
             }
             mediaInfo.IsLoaded = true;
+            mediaInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.NotExec;
             return mediaInfo;
         }
 
@@ -63,7 +63,7 @@ namespace FFmpegTool
         /// Writes target, replacing a file of that name. ffmpeg picks the container from the
         /// target's extension, which is formatName, and the codec from it too when codecName is
         /// null. A sample rate of 0 keeps the source's. True only when ffmpeg succeeded and the
-        /// target exists.
+        /// target exists; otherwise the unfinished target is deleted.
         /// </summary>
         public static async Task<bool> ConvertToAudioFormat(string source, string target, string formatName, string codecName, int sampleRate)
         {
@@ -82,8 +82,12 @@ namespace FFmpegTool
                 })
                 .NotifyOnProgress(time => OnProcessChanged?.Invoke(time))
                 .CancellableThrough(out AudioConverterStopCallBack);
-            var ret = await processor.ProcessAsynchronously(false);
-            return ret && File.Exists(target);
+            var ret = await processor.ProcessAsynchronously(false) && File.Exists(target);
+            if (!ret && File.Exists(target))
+            {
+                File.Delete(target);
+            }
+            return ret;
         }
 
         /// <summary>

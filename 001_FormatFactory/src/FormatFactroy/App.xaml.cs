@@ -81,7 +81,7 @@ namespace FormatFactroy
 
             base.OnStartup(e);
             AddExceptionAnalysis();
-            FFMpegCore.GlobalFFOptions.Configure(new FFMpegCore.FFOptions { BinaryFolder = "" });
+            FFMpegCore.GlobalFFOptions.Configure(new FFMpegCore.FFOptions { BinaryFolder = "", Encoding = Encoding.UTF8 });
             string aa = BelviLixPackageChanne.ToString();
             // The channel enum goes to its name and back to the same member, and its integer value
             // is stored under ChannelName in AppDomain data.

@@ -14,6 +14,10 @@ namespace FormatFactoryModel
     {
         public enum VideoStateInFFmepg
         {
+            /// <summary>
+            /// The placeholder shown while the file is probed; GetVideoMsg replaces it with NotExec.
+            /// </summary>
+            NotLoaded,
             NotExec,
             Executing,
             OK,
@@ -40,7 +44,7 @@ namespace FormatFactoryModel
         private int audioSampleRate;
         private bool isLoaded;
         private bool isValidMediaFile;
-        private VideoStateInFFmepg stateInFFmepg = VideoStateInFFmepg.NotExec;
+        private VideoStateInFFmepg stateInFFmepg = VideoStateInFFmepg.NotLoaded;
         private bool isConvertAudio;
         private AudioFormat convertAudioFormat;
         private string convertAudioDecodeFormat;
