@@ -15,9 +15,12 @@ public class ConvertPageTests
             image.Write(picture, MagickFormat.Png);
         var notMedia = Path.Combine(dir, "readme.mp4");
         File.WriteAllText(notMedia, "text");
+        var fakePicture = Path.Combine(dir, "fake.png");
+        File.WriteAllText(fakePicture, "text");
         var vm = new ConvertPageViewModel();
 
         vm.AddFileByDropDown(picture);
+        vm.AddFileByDropDown(fakePicture);
         vm.AddFileByDropDown(notMedia);
         vm.AddFileByDropDown(AudioConversionTests.MakeTone(dir, 1));
 

@@ -60,7 +60,7 @@ namespace FormatFactory
 
         private void Complaint_Click(object sender, RoutedEventArgs e)
         {
-            new View.ComplaintWindow().Show();
+            new View.ComplaintWindow { Owner = this }.ShowDialog();
         }
 
         private void Account_Click(object sender, RoutedEventArgs e)

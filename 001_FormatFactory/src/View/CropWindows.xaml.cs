@@ -100,7 +100,8 @@ namespace FormatFactory.View
         double bottomtest;
         /// <summary>
         /// Fixes the content area at 800 by 450. All clamping in the mouse handlers uses this area,
-        /// while Button_Click scales against the window's actual size.
+        /// and Button_Click scales against the window's actual size, which is the content's because
+        /// the window has no frame and sizes to its content.
         /// </summary>
         public CropWindows(FormatFactoryModel.PictureInfo Picture)
         {
@@ -926,6 +927,7 @@ namespace FormatFactory.View
                         foreach (var Picture in Gif)
                         {
                             Picture.Crop(new ImageMagick.MagickGeometry((int)(Canvas.GetLeft(SelectGrid) * scaleWidth), (int)(Canvas.GetTop(SelectGrid) * scaleHeight), (uint)(SelectGrid.ActualWidth * scaleWidth), (uint)(SelectGrid.ActualHeight * scaleHeight)));
+                            Picture.ResetPage();
                         }
                         var onlyFileName = filename.TrimEnd('_');
                         // Animated output keeps the source file's extension.

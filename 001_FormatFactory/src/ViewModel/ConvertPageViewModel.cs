@@ -47,15 +47,23 @@ namespace FormatFactory.ViewModel
         }
 
         /// <summary>
-        /// Runs on the calling thread, probing included. A picture that Magick.NET cannot read
-        /// throws; a file that is not media is dropped silently.
+        /// Runs on the calling thread, probing included. A picture that Magick.NET cannot read and a
+        /// file that is not media are dropped silently.
         /// </summary>
         public void AddFileByDropDown(string path)
         {
             var fileInfo = new FileInfo(path);
             if (PictureFormatRegx.IsMatch(path))
             {
-                var size = new MagickImageInfo(fileInfo.FullName);
+                MagickImageInfo size;
+                try
+                {
+                    size = new MagickImageInfo(fileInfo.FullName);
+                }
+                catch (MagickException)
+                {
+                    return;
+                }
                 var extension = fileInfo.Extension.TrimStart('.');
                 Files.Add(new PictureInfo
                 {
