@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using EasyPay;
 using EasyPay.LySdk;
 using EasyPay.Tool;
+using EasyPay.ViewModel;
 using NetPowAnalysisUnite;
 using Xunit;
 
@@ -67,5 +68,15 @@ public class EasyPayTests
         Assert.False(await stranger.DefaultUserLoginAsync());
         Assert.Equal(LoginStatus.Fail, stranger.CurrentLoginStatus);
         Assert.Null(stranger.User);
+    }
+
+    [Fact]
+    public void LoginDialogCancelClosesWithFalse()
+    {
+        var closed = false;
+        var login = new UserLoginViewModel { Result = true, CloseAction = () => closed = true };
+        login.CloseCommand.Execute(null);
+        Assert.True(closed);
+        Assert.False(login.Result);
     }
 }

@@ -1,6 +1,7 @@
 /*
  * Stand-in for HandyControl's Dialog (HandyControl is not served by any registry). Show puts the
- * content in a modal window over the application's main window; the window opens once the caller's
+ * content in a modal window over the application's main window. Like the overlay it stands in for,
+ * the window has no title bar, so only the content's own buttons close it; it opens once the caller's
  * chain of Initialize and GetResultAsync has run, so the view model is set up before it shows.
  * Tokens ("Main", "") all mean the main window.
  */
@@ -27,6 +28,7 @@ namespace HandyControl.Controls
             {
                 Content = this,
                 SizeToContent = SizeToContent.WidthAndHeight,
+                WindowStyle = WindowStyle.None,
                 ResizeMode = ResizeMode.NoResize,
                 ShowInTaskbar = false,
                 Title = Application.Current.MainWindow?.Title,

@@ -1,6 +1,7 @@
 /*
  * Dialog content telling the user that some of the chosen files are not valid audio files.
  */
+using System.Windows;
 using System.Windows.Controls;
 
 namespace FormatFactory.View
@@ -13,6 +14,14 @@ namespace FormatFactory.View
         public InvalidFileDialog()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Closes the dialog window that holds this content.
+        /// </summary>
+        private void Close_Click(object sender, RoutedEventArgs e)
+        {
+            Window.GetWindow(this)?.Close();
         }
     }
 }

@@ -21,6 +21,10 @@ namespace EasyPay.ViewModel
         /// 支付宝登录命令
         /// </summary>
         public RelayCommand AliPayLoginCommand { get; set; }
+        /// <summary>
+        /// Closes without logging in; Result is false.
+        /// </summary>
+        public RelayCommand CloseCommand { get; set; }
 
         public bool Result { get; set; }
         public Action CloseAction { get; set; }
@@ -29,6 +33,11 @@ namespace EasyPay.ViewModel
         {
             WechatLoginCommand = new RelayCommand(() => Login(LoginType.Wechat));
             AliPayLoginCommand = new RelayCommand(() => Login(LoginType.Alipay));
+            CloseCommand = new RelayCommand(() =>
+            {
+                Result = false;
+                CloseAction?.Invoke();
+            });
         }
 
         /// <summary>
