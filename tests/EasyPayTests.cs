@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using EasyPay;
 using EasyPay.LySdk;
@@ -13,6 +16,13 @@ using Xunit;
 
 public class EasyPayTests
 {
+    /// <summary>The steps of a sign-in that the login window's browser drives.</summary>
+    class SignInAccount : NationUserAccount
+    {
+        public string Url => LoginURL;
+        public bool SignIn(Uri redirect) => GetUserInfoByRedirectURL(redirect);
+    }
+
     [Fact]
     public void CreateSign_SignsTheNonNullValuesWithTheJavaPrivateKey()
     {
@@ -51,6 +61,8 @@ public class EasyPayTests
     {
         using var server = ComplaintTests.StartStandIn(AudioConversionTests.TempDir());
         EasyPay.Properties.Settings.Default["PayServiceBaseUrl"] = server.Address;
+        EasyPay.Properties.Settings.Default["WechatLoginUrl"] = server.Address + "/connect/qrconnect";
+        EasyPay.Properties.Settings.Default["WechatTokenUrl"] = server.Address + "/sns/oauth2/access_token";
         LyUserInfo.Instance.EvritraID = "42";
         var first = new NationUserAccount();
         Assert.True(await first.GetUserInfo(true));
@@ -62,6 +74,19 @@ public class EasyPayTests
         Assert.True(await account.GetAllPrivilegeItem());
         Assert.Equal(new[] { "0320", "0321", "0323" }, account.Privileges.Select(v => v.Key));
         Assert.Equal((88.0, "88", 13), (account.Privileges[0].DigitalPrice, account.Privileges[0].Price, account.Privileges[0].VIPType));
+
+        var wechat = new SignInAccount { LoginType = LoginType.Wechat };
+        using var http = new HttpClient();
+        var form = await http.GetStringAsync(wechat.Url);
+        var fields = Regex.Matches(form, "name=\"(\\w+)\" value=\"([^\"]*)\"").ToDictionary(m => m.Groups[1].Value, m => WebUtility.HtmlDecode(m.Groups[2].Value));
+        fields["account"] = "alice";
+        var page = await (await http.PostAsync(server.Address + Regex.Match(form, "action=\"([^\"]+)\"").Groups[1].Value, new FormUrlEncodedContent(fields))).Content.ReadAsStringAsync();
+        Assert.True(wechat.SignIn(new Uri(WebUtility.HtmlDecode(Regex.Match(page, "url=([^\"]+)").Groups[1].Value))));
+        Assert.StartsWith("WX-", wechat.User.ShowName);
+        Assert.Equal(wechat.accessToken, LocalDataFactory.GetLocalDataByCurrentEnv().GetValue("token"));
+        var madeUp = new SignInAccount { LoginType = LoginType.Wechat };
+        Assert.False(madeUp.SignIn(new Uri("https://www.paysite.example?code=made-up&state=STATE")));
+        Assert.Null(madeUp.User);
 
         LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("token", "never-issued");
         var stranger = new NationUserAccount();

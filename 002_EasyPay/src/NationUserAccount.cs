@@ -32,9 +32,9 @@ namespace EasyPay
             {
                 if (this.LoginType == LoginType.Wechat)
                 {
-                    return $"https://open.weixin.qq.com/connect/qrconnect?appid={ AccountConfig.WeChatLogin_WebURL_Arg_APPID }&redirect_uri={ UrlEncode(@"https://www.paysite.example") }&response_type=code&scope=snsapi_login&state=STATE#wechat_redirect";
+                    return $"{ Properties.Settings.Default.WechatLoginUrl }?appid={ AccountConfig.WeChatLogin_WebURL_Arg_APPID }&redirect_uri={ UrlEncode(@"https://www.paysite.example") }&response_type=code&scope=snsapi_login&state=STATE#wechat_redirect";
                 }
-                return $"https://openauth.alipay.com/oauth2/publicAppAuthorize.htm?app_id={ AccountConfig.ALILogin_WebURL_Arg_APPID }&scope=auth_base&redirect_uri={ UrlEncode(@"https://pay.paysite.example/appPay/api/authorize/callback/alipay") }";
+                return $"{ Properties.Settings.Default.AlipayLoginUrl }?app_id={ AccountConfig.ALILogin_WebURL_Arg_APPID }&scope=auth_base&redirect_uri={ UrlEncode(Properties.Settings.Default.PayServiceBaseUrl + "/appPay/api/authorize/callback/alipay") }";
             }
         }
         #endregion
@@ -79,7 +79,7 @@ namespace EasyPay
 
         private bool GetWeChatUserKeyByUserID(string userID)
         {
-            var request = new RestRequest(AddParamToURL(@"https://api.weixin.qq.com/sns/oauth2/access_token?grant_type=authorization_code", new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID), new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret), new KeyValuePair<string, string>("code", userID)));
+            var request = new RestRequest(AddParamToURL(Properties.Settings.Default.WechatTokenUrl + "?grant_type=authorization_code", new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID), new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret), new KeyValuePair<string, string>("code", userID)));
             request.OnBeforeDeserialization = resp => { resp.ContentType = "application/json"; };
             var result = this.restClient.Get<WechatLoginJsonModel>(request);
             var weChatLoginInfo = result.Data;
@@ -208,7 +208,7 @@ namespace EasyPay
             }
             else
             {
-                var result = url.OriginalString.Contains("https://pay.paysite.example") && url.AbsolutePath == "/";
+                var result = url.OriginalString.Contains(Properties.Settings.Default.PayServiceBaseUrl) && url.AbsolutePath == "/";
                 if (result)
                 {
                     InternetSetOption(IntPtr.Zero, 42, IntPtr.Zero, 0);

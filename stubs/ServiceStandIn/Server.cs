@@ -1,9 +1,14 @@
 /*
- * Stand-in for the pay service and the complaint service, which can't be had outside their owners'
- * network: a small HttpListener server on 127.0.0.1 answering the paths the program calls, each
- * answer computed from the request.
- * - Sign-in (a plain stand-in): threePartiesLogin gives the user named by openId and loginPlatform
- *   with a new accessToken; tokenLogin gives back the user a token belongs to.
+ * Stand-in for the pay service, the complaint service and the WeChat and Alipay sign-in, which
+ * can't be had outside their owners' network: a small HttpListener server on 127.0.0.1 answering
+ * the paths the program calls, each answer computed from the request.
+ * - Sign-in (a plain stand-in): the WeChat and Alipay sign-in pages are a form asking for an account
+ *   name, posted so that no address before the last holds the redirect_uri; the answer moves on to
+ *   the redirect_uri with a new code (WeChat code and state, Alipay auth_code) by a page, not an
+ *   HTTP redirect. WeChat's access_token gives the openid of a code's account; the Alipay callback
+ *   moves on to /?userId= with the account's Alipay id. threePartiesLogin gives the user named by
+ *   openId and loginPlatform with a new accessToken; tokenLogin gives back the user a token belongs
+ *   to. A user is known by its userId and by the openId it signed in with.
  * - Billing answers unpaid: no user is ever VIP and no order is ever paid.
  * - getPrice gives the plans it holds for the asked functionIds.
  * - weixin and alipay getQrCode and evritra createPayment open a new order for a known user.
@@ -22,6 +27,7 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Web;
 
 namespace ServiceStandIn
 {
@@ -45,7 +51,23 @@ namespace ServiceStandIn
         /// User id by the token issued to it.
         /// </summary>
         private readonly ConcurrentDictionary<string, string> tokens = new ConcurrentDictionary<string, string>();
+        /// <summary>
+        /// The known users, each by its userId and by the openId it signed in with.
+        /// </summary>
         private readonly ConcurrentDictionary<string, bool> users = new ConcurrentDictionary<string, bool>();
+        /// <summary>
+        /// The sign-in services' id of each account, by platform and account name.
+        /// </summary>
+        private readonly ConcurrentDictionary<string, string> accountIds = new ConcurrentDictionary<string, string>();
+        /// <summary>
+        /// The account id each unused sign-in code stands for, by platform and code.
+        /// </summary>
+        private readonly ConcurrentDictionary<string, string> signInCodes = new ConcurrentDictionary<string, string>();
+
+        /// <summary>
+        /// An HTML answer.
+        /// </summary>
+        private record Page(string Html, int Status = 200);
 
         public string Address { get; }
 
@@ -64,7 +86,7 @@ namespace ServiceStandIn
             var folder = Path.GetFullPath(args.Length > 1 ? args[1] : "complaints");
             using (var server = new Server(port, folder))
             {
-                Console.WriteLine($"Pay and complaint stand-in on {server.Address}; complaints go to {folder}. Ctrl+C stops it.");
+                Console.WriteLine($"Pay, complaint and sign-in stand-in on {server.Address}; complaints go to {folder}. Ctrl+C stops it.");
                 Thread.Sleep(Timeout.Infinite);
             }
         }
@@ -105,8 +127,11 @@ namespace ServiceStandIn
                 context.Response.StatusCode = 400;
                 reply = new { succ = false, msg = e.Message };
             }
-            var bytes = JsonSerializer.SerializeToUtf8Bytes(reply);
-            context.Response.ContentType = "application/json";
+            var page = reply as Page;
+            var bytes = page != null ? Encoding.UTF8.GetBytes(page.Html) : JsonSerializer.SerializeToUtf8Bytes(reply);
+            context.Response.ContentType = page != null ? "text/html; charset=utf-8" : "application/json";
+            if (page != null)
+                context.Response.StatusCode = page.Status;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         }
@@ -119,6 +144,21 @@ namespace ServiceStandIn
                 SaveComplaint(request.ContentType, body);
                 return new { code = 200 };
             }
+            switch (path)
+            {
+                case "/connect/qrconnect":
+                    return SignIn(request, body, "weixin");
+                case "/oauth2/publicAppAuthorize.htm":
+                    return SignIn(request, body, "alipay");
+                case "/sns/oauth2/access_token":
+                    return signInCodes.TryRemove("weixin/" + request.QueryString["code"], out var openid)
+                        ? new { openid }
+                        : (object)new { errcode = 40029, errmsg = "invalid code" };
+                case "/appPay/api/authorize/callback/alipay":
+                    return signInCodes.TryRemove("alipay/" + request.QueryString["auth_code"], out var alipayId)
+                        ? MoveOn(request.Url.GetLeftPart(UriPartial.Authority) + "/?userId=" + alipayId)
+                        : new Page("<html><body>Unknown auth_code.</body></html>", 400);
+            }
             var json = JsonNode.Parse(body);
             switch (path)
             {
@@ -128,7 +168,7 @@ namespace ServiceStandIn
                     if (string.IsNullOrEmpty(openId) || string.IsNullOrEmpty(platform))
                         return new { succ = false, msg = "openId and loginPlatform are needed" };
                     var userId = platform + "-" + openId;
-                    users[userId] = true;
+                    users[userId] = users[openId] = true;
                     return UserReply(userId);
                 case "/appPay/api/user/info/tokenLogin":
                     var token = Text(json, "token");
@@ -154,6 +194,38 @@ namespace ServiceStandIn
                         : UnknownUser();
             }
             return new { succ = false, msg = "no such path: " + path };
+        }
+
+        /// <summary>
+        /// A sign-in page: asked for, the form; posted with an account name, a new code for that
+        /// account's id on this platform, handed to the redirect_uri.
+        /// </summary>
+        private Page SignIn(HttpListenerRequest request, byte[] body, string platform)
+        {
+            var fields = request.HttpMethod == "POST" ? HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body)) : request.QueryString;
+            var redirect = fields["redirect_uri"];
+            if (string.IsNullOrEmpty(redirect))
+                return new Page("<html><body>redirect_uri is needed.</body></html>", 400);
+            var account = fields["account"]?.Trim();
+            if (string.IsNullOrEmpty(account))
+            {
+                var hidden = string.Concat(new[] { "redirect_uri", "state" }.Select(name => $"<input type=\"hidden\" name=\"{name}\" value=\"{WebUtility.HtmlEncode(fields[name])}\">"));
+                return new Page($"<html><head><meta charset=\"utf-8\"><title>Sign in</title></head><body><form method=\"post\" action=\"{request.Url.AbsolutePath}\">"
+                    + $"<p>{platform} account (stand-in): <input name=\"account\"></p>{hidden}<p><input type=\"submit\" value=\"Sign in\"></p></form></body></html>");
+            }
+            var id = accountIds.GetOrAdd(platform + "/" + account, _ => platform == "weixin" ? "o" + Guid.NewGuid().ToString("N").Substring(0, 16) : "2088" + Random.Shared.NextInt64(100000000000, 999999999999));
+            var code = Guid.NewGuid().ToString("N");
+            signInCodes[platform + "/" + code] = id;
+            var query = platform == "weixin" ? $"code={code}&state={Uri.EscapeDataString(fields["state"] ?? "")}" : "auth_code=" + code;
+            return MoveOn(redirect + (redirect.Contains('?') ? "&" : "?") + query);
+        }
+
+        /// <summary>
+        /// A page that moves the browser on to the address, so that the browser itself navigates there.
+        /// </summary>
+        private static Page MoveOn(string address)
+        {
+            return new Page($"<html><head><meta http-equiv=\"refresh\" content=\"0; url={WebUtility.HtmlEncode(address)}\"></head><body>Signed in.</body></html>");
         }
 
         /// <summary>

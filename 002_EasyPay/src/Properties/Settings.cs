@@ -49,5 +49,47 @@ namespace EasyPay.Properties
                 return (string)this["PayServiceBaseUrl"];
             }
         }
+
+        /// <summary>
+        /// 微信登录页: the WeChat sign-in page the login window opens
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DebuggerNonUserCode]
+        [DefaultSettingValue("https://open.weixin.qq.com/connect/qrconnect")]
+        public string WechatLoginUrl
+        {
+            get
+            {
+                return (string)this["WechatLoginUrl"];
+            }
+        }
+
+        /// <summary>
+        /// 微信换取openid: where a WeChat sign-in code is exchanged for the user's openid
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DebuggerNonUserCode]
+        [DefaultSettingValue("https://api.weixin.qq.com/sns/oauth2/access_token")]
+        public string WechatTokenUrl
+        {
+            get
+            {
+                return (string)this["WechatTokenUrl"];
+            }
+        }
+
+        /// <summary>
+        /// 支付宝登录页: the Alipay sign-in page the login window opens
+        /// </summary>
+        [ApplicationScopedSetting]
+        [DebuggerNonUserCode]
+        [DefaultSettingValue("https://openauth.alipay.com/oauth2/publicAppAuthorize.htm")]
+        public string AlipayLoginUrl
+        {
+            get
+            {
+                return (string)this["AlipayLoginUrl"];
+            }
+        }
     }
 }
