@@ -204,8 +204,6 @@ namespace ServiceStandIn
         {
             var fields = request.HttpMethod == "POST" ? HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body)) : request.QueryString;
             var redirect = fields["redirect_uri"];
-            if (string.IsNullOrEmpty(redirect))
-                return new Page("<html><body>redirect_uri is needed.</body></html>", 400);
             var account = fields["account"]?.Trim();
             if (string.IsNullOrEmpty(account))
             {
