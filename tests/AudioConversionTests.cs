@@ -67,10 +67,16 @@ public class AudioConversionTests
         var dir = TempDir();
         var wav = MakeTone(dir, 300);
         var target = Path.Combine(dir, "long.mp3");
-        var run = FFmpegHelper.ConvertToAudioFormat(wav, target, "mp3", "libmp3lame", 44100);
-        await Task.Delay(300);
-        FFmpegHelper.AudioConverterStopCallBack();
-        Assert.False(await run);
+        Action<TimeSpan> stop = null;
+        stop = _ =>
+        {
+            FFmpegHelper.OnProcessChanged -= stop;
+            FFmpegHelper.AudioConverterStopCallBack();
+        };
+        FFmpegHelper.OnProcessChanged += stop;
+        var converted = await FFmpegHelper.ConvertToAudioFormat(wav, target, "mp3", "libmp3lame", 44100);
+        FFmpegHelper.OnProcessChanged -= stop;
+        Assert.False(converted);
         Assert.False(File.Exists(target));
         Directory.Delete(dir, true);
     }
