@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using EasyPay.Tool;
 using FFmpegTool;
 using FormatFactory.ViewModel;
 using FormatFactoryModel;
+using Infrastructure.Service;
 using Xunit;
 
 public class AudioConversionTests
@@ -79,6 +82,33 @@ public class AudioConversionTests
         Assert.False(converted);
         Assert.False(File.Exists(target));
         Directory.Delete(dir, true);
+    }
+
+    class ShutdownBlock : IBlockProgramShutdownService
+    {
+        public int Held;
+        public void RegisterBlock(string reason) => Held++;
+        public void UnregisterBlock() => Held--;
+    }
+
+    [Fact]
+    public void ConvertPassesOverItemsWithNothingToConvert()
+    {
+        var dir = TempDir();
+        var vm = NewViewModel();
+        var block = new ShutdownBlock();
+        typeof(AudioConvertViewModel).GetField("blockProgramService", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, block);
+        vm.ExportCustomPath = dir;
+        var wav = new FileInfo(MakeTone(dir, 1));
+        vm.AudioInfos = new ObservableCollection<MediaInfo>
+        {
+            new MediaInfo { FileInfo = wav, IsConvertAudio = false, ConvertAudioFormat = MediaInfo.AudioFormatList[0], StateInFFmepg = MediaInfo.VideoStateInFFmepg.NotExec },
+            new MediaInfo { FileInfo = wav, IsConvertAudio = true, StateInFFmepg = MediaInfo.VideoStateInFFmepg.NotExec },
+        };
+
+        Assert.True(Task.Run(vm.Convert).Wait(TimeSpan.FromSeconds(20)));
+        Assert.All(vm.AudioInfos, v => Assert.Equal(MediaInfo.VideoStateInFFmepg.Error, v.StateInFFmepg));
+        Assert.Equal(0, block.Held);
     }
 
     [Fact]

@@ -25,5 +25,7 @@ namespace Infrastructure.Service
     public interface IBlockProgramShutdownService
     {
         void RegisterBlock(string reason);
+
+        void UnregisterBlock();
     }
 }

@@ -78,7 +78,7 @@ namespace FormatFactoryModel
         public bool IsConvertAudio { get => isConvertAudio; set => Set(() => IsConvertAudio, ref isConvertAudio, value); }
         public AudioFormat ConvertAudioFormat { get => convertAudioFormat; set => Set(() => ConvertAudioFormat, ref convertAudioFormat, value); }
         /// <summary>
-        /// Codec chosen for the output; null leaves the choice to ffmpeg.
+        /// Codec chosen for the output; null makes Convert take the target format's first codec.
         /// </summary>
         public string ConvertAudioDecodeFormat { get => convertAudioDecodeFormat; set => Set(() => ConvertAudioDecodeFormat, ref convertAudioDecodeFormat, value); }
         public int ConvertAudioSampleRate { get => convertAudioSampleRate; set => Set(() => ConvertAudioSampleRate, ref convertAudioSampleRate, value); }

@@ -86,13 +86,15 @@ namespace FormatFactory.View
         /// <param name="e"></param>
         private void MobilePhoneText_KeyDown(object sender, KeyEventArgs e)
         {
-            // Only e.Key is checked: number-pad and top-row digit keys stay unhandled, every other
-            // key is marked handled, and modifier keys are not considered.
+            // Only e.Key is checked: number-pad and top-row digit keys and the editing keys stay
+            // unhandled, every other key is marked handled, and modifier keys are not considered.
             TextBox textBox = sender as TextBox;
             // number pad 0~9
             if (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) e.Handled = false;
             // digit row 0~9
             else if (e.Key >= Key.D0 && e.Key <= Key.D9) e.Handled = false;
+            // Backspace, Delete, Tab and the arrow keys correct the number or leave the box.
+            else if (e.Key == Key.Back || e.Key == Key.Delete || e.Key == Key.Tab || (e.Key >= Key.Left && e.Key <= Key.Down)) e.Handled = false;
             else e.Handled = true;
         }
 
@@ -117,10 +119,14 @@ namespace FormatFactory.View
         {
             string phone = MobilePhoneText.Text.Trim();
             // Length is counted after trimming: "12345" gives 5 and turns the border red, while
-            // eleven characters leave the border unchanged.
+            // eleven characters give the border its usual colour back.
             if (phone.Length < 11)
             {
                 PhoneBorder.BorderBrush = Brushes.Red;
+            }
+            else
+            {
+                PhoneBorder.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#D9D9D9"));
             }
         }
     }

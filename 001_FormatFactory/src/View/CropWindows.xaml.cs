@@ -54,7 +54,7 @@ namespace FormatFactory.View
         bool isAutoCapturing = true;    //是不是拉到各個點自動截圖
         /// <summary>
         /// Edit mode: gates hover detection and every move or resize branch in MouseMove. Any
-        /// button release sets it and a right press clears it.
+        /// button release sets it, and a right press or the start of a new drawing clears it.
         /// </summary>
         bool isCapturing = false;
         Point startCapturing;
@@ -133,12 +133,15 @@ namespace FormatFactory.View
                         if (startPoint.Y == (content.Height - 1)) startPoint.Y = content.Height;
                         isStarted = true;
                         isAutoCapturing = false;
+                        // Leaves edit mode, so this drag draws and does not also move the old
+                        // selection.
+                        isCapturing = false;
                         // Capturing the mouse keeps MouseMove and MouseUp coming to the canvas
                         // while the pointer is dragged outside it; MouseUp releases it.
                         Canvas1.CaptureMouse();
                     }
-                    // After a right click both modes are on, because the release sets isCapturing
-                    // again, so one left press can run both this branch and the one above.
+                    // After a right click the release sets isCapturing again; a draw that starts
+                    // above clears it, so a press runs only one of the two branches.
                     if (isCapturing)
                     {
                         startCapturing = e.GetPosition(this);//開始截圖座標
@@ -527,7 +530,7 @@ namespace FormatFactory.View
                     var x1 = endCapturing.X - justLeft.X;
                     if (endCapturing.X >= content.ActualWidth)
                     {
-                        x1 = content.ActualWidth - justLeft.X;
+                        x1 = 0;
                         SelectGrid.Width = content.ActualWidth - Canvas.GetLeft(SelectGrid);
                         endCapturing.X = content.ActualWidth;
                     }
@@ -579,7 +582,7 @@ namespace FormatFactory.View
                     var y1 = endCapturing.Y - justLeft.Y;
                     if (endCapturing.Y >= content.ActualHeight)
                     {
-                        y1 = content.ActualHeight - justLeft.Y;
+                        y1 = 0;
                         SelectGrid.Height = content.ActualHeight - Canvas.GetTop(SelectGrid);
                         endCapturing.Y = content.ActualHeight;
                     }
@@ -640,7 +643,7 @@ namespace FormatFactory.View
                     var y1 = endCapturing.Y - justLeft.Y;
                     if (endCapturing.X >= content.ActualWidth)
                     {
-                        x1 = content.ActualWidth - justLeft.X;
+                        x1 = 0;
                         SelectGrid.Width = content.ActualWidth - Canvas.GetLeft(SelectGrid);
                         endCapturing.X = content.ActualWidth;
                     }
@@ -650,7 +653,7 @@ namespace FormatFactory.View
                     }
                     if (endCapturing.Y >= content.ActualHeight)
                     {
-                        y1 = content.ActualHeight - justLeft.Y;
+                        y1 = 0;
                         SelectGrid.Height = content.ActualHeight - Canvas.GetTop(SelectGrid);
                         endCapturing.Y = content.ActualHeight;
                     }
@@ -682,7 +685,7 @@ namespace FormatFactory.View
                     var x1 = endCapturing.X - justLeft.X;
                     if (endCapturing.X >= content.ActualWidth)
                     {
-                        x1 = content.ActualWidth - justLeft.X;
+                        x1 = 0;
                         SelectGrid.Width = content.ActualWidth - Canvas.GetLeft(SelectGrid);
                         endCapturing.X = content.ActualWidth;
                     }
@@ -719,7 +722,7 @@ namespace FormatFactory.View
                     var y1 = endCapturing.Y - justLeft.Y;
                     if (endCapturing.Y >= content.ActualHeight)
                     {
-                        y1 = content.ActualHeight - justLeft.Y;
+                        y1 = 0;
                         SelectGrid.Height = content.ActualHeight - Canvas.GetTop(SelectGrid);
                         endCapturing.Y = content.ActualHeight;
                     }
@@ -915,6 +918,7 @@ namespace FormatFactory.View
                         // highlighted; the quotes keep paths with spaces intact.
                         process.StartInfo.Arguments = @"/select,""" + finalName + @"""";
                         process.Start();
+                        process.Dispose();
                     }
                 }
                 else
@@ -937,6 +941,7 @@ namespace FormatFactory.View
                         process.StartInfo.FileName = "explorer";
                         process.StartInfo.Arguments = @"/select,""" + finalName + @"""";
                         process.Start();
+                        process.Dispose();
                     }
                 }
 

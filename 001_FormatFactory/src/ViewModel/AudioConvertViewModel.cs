@@ -298,6 +298,9 @@ namespace FormatFactory.ViewModel
                             var exportDirectory = ExportCustomPath;
                             // Drops the extension from the name: "song.mp3" becomes "song".
                             var cleamName = audioInfo.FileInfo.Name.Replace(audioInfo.FileInfo.Extension, "");
+                            // An item not set to convert, or with no target format, ends as Error,
+                            // so the loop moves on; a conversion below replaces this state.
+                            audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.Error;
 
                             if (audioInfo.IsConvertAudio == true)
                             {
@@ -312,7 +315,7 @@ namespace FormatFactory.ViewModel
                                     audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.Executing;
                                     try
                                     {
-                                        var ret = await FFmpegHelper.ConvertToAudioFormat(audioInfo.FileSourcePath, exportFullPath, audioInfo.ConvertAudioFormat.Name, audioInfo.ConvertAudioDecodeFormat, newSampleRate);
+                                        var ret = await FFmpegHelper.ConvertToAudioFormat(audioInfo.FileSourcePath, exportFullPath, audioInfo.ConvertAudioFormat.Name, newDecodeFormat, newSampleRate);
                                         if (ret)
                                         {
                                             audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.OK;
@@ -364,7 +367,7 @@ namespace FormatFactory.ViewModel
                     break;
                 }
             }
-            blockProgramService.RegisterBlock("音频转换");
+            blockProgramService.UnregisterBlock();
             // Removing the handler here keeps repeated runs from stacking duplicate subscriptions.
             FFmpegHelper.OnProcessChanged -= FFmpegHelper_OnProcessChanged;
         }
