@@ -34,6 +34,14 @@ public class EasyPayTests
 
         Assert.True(rsa.VerifyData(Encoding.UTF8.GetBytes("a=x&b=2"), sign, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
         Assert.False(rsa.VerifyData(Encoding.UTF8.GetBytes("a=x&b=3"), sign, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1));
+
+        // About one key in forty has a private value with a leading zero byte, which the Java key drops.
+        RSA shortKey;
+        RSAParameters p;
+        do p = (shortKey = RSA.Create(1024)).ExportParameters(true);
+        while (!new[] { p.D, p.P, p.Q, p.DP, p.DQ, p.InverseQ }.Any(v => v[0] == 0));
+        // .NET Framework imports the key only with each value at its full length, as .NET writes it.
+        Assert.Equal(shortKey.ToXmlString(true), RSAKeyHelper.PrivateKeyJavaToDotNet(Convert.ToBase64String(shortKey.ExportPkcs8PrivateKey())));
     }
 
     [Fact]

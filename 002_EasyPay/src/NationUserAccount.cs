@@ -185,7 +185,11 @@ namespace EasyPay
             webBrowser.Navigated += WebBrowser_Navigated;
             window.Content = webBrowser;
             webBrowser.Navigate(url);
-            return window.ShowDialog();
+            var result = window.ShowDialog();
+            // The closed window's browser control is released; each login makes a new one.
+            webBrowser.Navigated -= WebBrowser_Navigated;
+            webBrowser.Dispose();
+            return result;
         }
 
         private string UrlEncode(string str)

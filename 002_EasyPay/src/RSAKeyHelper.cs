@@ -33,9 +33,14 @@ namespace EasyPay
             parameters.Add("InverseQ", privateKeyParam.QInv);
             parameters.Add("D", privateKeyParam.Exponent);
             StringBuilder sb = new StringBuilder("<RSAKeyValue>");
+            int modulusLength = privateKeyParam.Modulus.ToByteArrayUnsigned().Length;
             foreach (var parameter in parameters)
             {
-                sb.Append(string.Format("<{0}>{1}</{0}>", parameter.Key, Convert.ToBase64String(parameter.Value.ToByteArrayUnsigned())));
+                // .NET imports D only as long as the modulus and the other private values only half
+                // as long, so a leading zero byte that the big integer drops is put back.
+                byte[] value = parameter.Value.ToByteArrayUnsigned();
+                int length = parameter.Key == "D" ? modulusLength : parameter.Key == "Modulus" || parameter.Key == "Exponent" ? value.Length : (modulusLength + 1) / 2;
+                sb.Append(string.Format("<{0}>{1}</{0}>", parameter.Key, Convert.ToBase64String(new byte[length - value.Length].Concat(value).ToArray())));
             }
             sb.Append("</RSAKeyValue>");
             return sb.ToString();

@@ -707,7 +707,6 @@ namespace EasyPay.ViewModel
         // 关闭购买页面
         public async void OnClose()
         {
-            CloseAction?.Invoke();
             // 如果已经是购买状态或不是成功权益，直接关闭
             if (IsShowReadyBuy || GetPrivilegeStatus != PrivilegeStatus.Suc)
             {
