@@ -92,7 +92,7 @@ public class AudioConversionTests
     }
 
     [Fact]
-    public void ConvertPassesOverItemsWithNothingToConvert()
+    public async Task ConvertPassesOverItemsWithNothingToConvert()
     {
         var dir = TempDir();
         var vm = NewViewModel();
@@ -106,7 +106,8 @@ public class AudioConversionTests
             new MediaInfo { FileInfo = wav, IsConvertAudio = true, StateInFFmepg = MediaInfo.VideoStateInFFmepg.NotExec },
         };
 
-        Assert.True(Task.Run(vm.Convert).Wait(TimeSpan.FromSeconds(20)));
+        var convert = Task.Run(vm.Convert);
+        Assert.Same(convert, await Task.WhenAny(convert, Task.Delay(TimeSpan.FromSeconds(20))));
         Assert.All(vm.AudioInfos, v => Assert.Equal(MediaInfo.VideoStateInFFmepg.Error, v.StateInFFmepg));
         Assert.Equal(0, block.Held);
     }
