@@ -34,7 +34,7 @@ namespace FormatFactroy
         /// <summary>
         /// 程序版本
         /// </summary>
-        public static readonly Version PackageVesion = Assembly.GetExecutingAssembly().GetName().Version;
+        public static readonly Version PackageVersion = Assembly.GetExecutingAssembly().GetName().Version;
 
         /// <summary>
         /// 渠道
@@ -45,7 +45,7 @@ namespace FormatFactroy
         /// Unix milliseconds of the install folder's last write time, sent to ReportAppLaunch as
         /// the update time.
         /// </summary>
-        long UPdateTime;
+        long updateTime;
         /// <summary>
         /// 首次安装时间
         /// </summary>
@@ -88,7 +88,7 @@ namespace FormatFactroy
             DataServicesPlatform belviLixPackageChanne = (DataServicesPlatform)Enum.Parse(typeof(DataServicesPlatform), aa);
             AppDomain.CurrentDomain.SetData("ChannelName", (int)belviLixPackageChanne);
             // Account library setup; the app IDs and keys are placeholders for the real ones.
-            EasyPay.UserAccountHelper.Initialize("YOUR_WECHAT_APPID", "YOUR_WECHAT_SECRET", "YOUR_ALIPAY_APPID", "windows.torlavex.fullformatconverter", "YOUR_AUTH_KEY", PackageVesion.ToString(3), Settings.Default.FirstInstallTime, BelviLixPackageChanne.ToString(), EasyPay.Enums.LoginWay.Web);
+            EasyPay.UserAccountHelper.Initialize("YOUR_WECHAT_APPID", "YOUR_WECHAT_SECRET", "YOUR_ALIPAY_APPID", "windows.torlavex.fullformatconverter", "YOUR_AUTH_KEY", PackageVersion.ToString(3), Settings.Default.FirstInstallTime, BelviLixPackageChanne.ToString(), EasyPay.Enums.LoginWay.Web);
             // Restores a saved login in the background; not awaited.
             EasyPay.UserAccountHelper.DefaultAccount.DefaultUserLoginAsync();
             LanguageHelper.LoadLanguage();//加载多语言
@@ -98,7 +98,7 @@ namespace FormatFactroy
         {
             DirectoryInfo directoryInfo = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
 
-            UPdateTime = new DateTimeOffset(directoryInfo.LastWriteTime).ToUnixTimeMilliseconds();
+            updateTime = new DateTimeOffset(directoryInfo.LastWriteTime).ToUnixTimeMilliseconds();
 
             Settings settings = Settings.Default;
             // A null or empty setting counts as a first run; only then is the time written, so
@@ -116,13 +116,13 @@ namespace FormatFactroy
 
             // The launch is reported before any exception hook below is attached, so a failure
             // here reaches none of them.
-            NetPowAnalysisUnite.BelviLixAnalysisManager.ReportAppLaunch("windows.torlavex.fullformatconverter", PackageVesion.ToString(3), BelviLixPackageChanne, Convert.ToInt64(FirstInstallTime), UPdateTime, "FullFormatConverter",false ,true);
+            NetPowAnalysisUnite.BelviLixAnalysisManager.ReportAppLaunch("windows.torlavex.fullformatconverter", PackageVersion.ToString(3), BelviLixPackageChanne, FirstInstallTime, updateTime, "FullFormatConverter",false ,true);
             DispatcherUnhandledException += App_DispatcherUnHandledException;
             TaskScheduler.UnobservedTaskException += TaskScheduler_UnobservedTaskException;
             // ValueBase.LoadData runs after the dispatcher and task hooks are attached but before
             // the AppDomain hook.
             FormatFactory.Utility.ValueBase.LoadData();
-            AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(CurrentDomain_UnhandledException);
+            AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
         }
 
 
@@ -130,29 +130,18 @@ namespace FormatFactroy
         {
             try
             {
-                StringBuilder sb = new StringBuilder();
                 // For a terminating exception CloseApp runs first, because the process ends once
                 // this handler returns.
                 if (e.IsTerminating)
                 {
                     FFmpegHelper.CloseApp();
-                    sb.Append("程序发生致命错误，将终止，请联系运营商！\n");
                 }
-                sb.Append("捕获未处理异常：");
-                if (e.ExceptionObject is Exception)
-                {
-                    sb.Append(((Exception)e.ExceptionObject).Message);
-                }
-                else
-                {
-                    sb.Append(e.ExceptionObject);
-                }
-                Exception exception = new Exception();
+                Exception exception;
                 // A thrown object that is not an Exception is wrapped in a new Exception holding
                 // its text, so ReportException always gets an Exception.
-                if (e.ExceptionObject is Exception exception1)
+                if (e.ExceptionObject is Exception thrownException)
                 {
-                    exception = exception1;
+                    exception = thrownException;
                 }
                 else
                 {
@@ -171,7 +160,6 @@ namespace FormatFactroy
         {
             try
             {
-                string msg = "捕获线程内未处理异常：" + e.Exception.Message;
                 // Marking it observed stops the runtime's unobserved-exception policy from
                 // escalating it.
                 e.SetObserved();
