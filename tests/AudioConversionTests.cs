@@ -37,10 +37,10 @@ public class AudioConversionTests
     {
         var dir = TempDir();
         var flac = MakeTone(dir, 2, "tone.flac", 96000);
-        Assert.NotEqual(MediaInfo.VideoStateInFFmepg.NotExec, new MediaInfo().StateInFFmepg);
+        Assert.NotEqual(MediaInfo.VideoStateInFFmpeg.NotExec, new MediaInfo().StateInFFmpeg);
         var info = FFmpegHelper.GetVideoMsg(flac);
         Assert.True(info.IsValidMediaFile && info.IsLoaded && info.IsConvertAudio);
-        Assert.Equal(("flac", 96000, 0, MediaInfo.VideoStateInFFmepg.NotExec), (info.AudioCodec, info.AudioSampleRate, info.ConvertAudioSampleRate, info.StateInFFmepg));
+        Assert.Equal(("flac", 96000, 0, MediaInfo.VideoStateInFFmpeg.NotExec), (info.AudioCodec, info.AudioSampleRate, info.ConvertAudioSampleRate, info.StateInFFmpeg));
         Assert.InRange(info.Duration.TotalSeconds, 1.9, 2.1);
 
         var progress = new ConcurrentQueue<TimeSpan>();
@@ -102,13 +102,13 @@ public class AudioConversionTests
         var wav = new FileInfo(MakeTone(dir, 1));
         vm.AudioInfos = new ObservableCollection<MediaInfo>
         {
-            new MediaInfo { FileInfo = wav, IsConvertAudio = false, ConvertAudioFormat = MediaInfo.AudioFormatList[0], StateInFFmepg = MediaInfo.VideoStateInFFmepg.NotExec },
-            new MediaInfo { FileInfo = wav, IsConvertAudio = true, StateInFFmepg = MediaInfo.VideoStateInFFmepg.NotExec },
+            new MediaInfo { FileInfo = wav, IsConvertAudio = false, ConvertAudioFormat = MediaInfo.AudioFormatList[0], StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.NotExec },
+            new MediaInfo { FileInfo = wav, IsConvertAudio = true, StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.NotExec },
         };
 
         var convert = Task.Run(vm.Convert);
         Assert.Same(convert, await Task.WhenAny(convert, Task.Delay(TimeSpan.FromSeconds(20))));
-        Assert.All(vm.AudioInfos, v => Assert.Equal(MediaInfo.VideoStateInFFmepg.Error, v.StateInFFmepg));
+        Assert.All(vm.AudioInfos, v => Assert.Equal(MediaInfo.VideoStateInFFmpeg.Error, v.StateInFFmpeg));
         Assert.Equal(0, block.Held);
     }
 

@@ -55,7 +55,7 @@ namespace FFmpegTool
                 mediaInfo.IsValidMediaFile = false;
             }
             mediaInfo.IsLoaded = true;
-            mediaInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.NotExec;
+            mediaInfo.StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.NotExec;
             return mediaInfo;
         }
 

@@ -12,7 +12,7 @@ namespace FormatFactoryModel
 {
     public class MediaInfo : ObservableObject
     {
-        public enum VideoStateInFFmepg
+        public enum VideoStateInFFmpeg
         {
             /// <summary>
             /// The placeholder shown while the file is probed; GetVideoMsg replaces it with NotExec.
@@ -44,12 +44,12 @@ namespace FormatFactoryModel
         private int audioSampleRate;
         private bool isLoaded;
         private bool isValidMediaFile;
-        private VideoStateInFFmepg stateInFFmepg = VideoStateInFFmepg.NotLoaded;
+        private VideoStateInFFmpeg stateInFFmpeg = VideoStateInFFmpeg.NotLoaded;
         private bool isConvertAudio;
         private AudioFormat convertAudioFormat;
         private string convertAudioDecodeFormat;
         private int convertAudioSampleRate;
-        private int restTime;
+        private int convertedSeconds;
 
         public string FileName { get => fileName; set => Set(() => FileName, ref fileName, value); }
         public string FileSourcePath { get => fileSourcePath; set => Set(() => FileSourcePath, ref fileSourcePath, value); }
@@ -65,16 +65,16 @@ namespace FormatFactoryModel
         /// </summary>
         public bool IsLoaded { get => isLoaded; set => Set(() => IsLoaded, ref isLoaded, value); }
         public bool IsValidMediaFile { get => isValidMediaFile; set => Set(() => IsValidMediaFile, ref isValidMediaFile, value); }
-        public VideoStateInFFmepg StateInFFmepg
+        public VideoStateInFFmpeg StateInFFmpeg
         {
-            get => stateInFFmepg;
+            get => stateInFFmpeg;
             set
             {
-                Set(() => StateInFFmepg, ref stateInFFmepg, value);
+                Set(() => StateInFFmpeg, ref stateInFFmpeg, value);
                 RaisePropertyChanged(() => IsExecutingInFFmpeg);
             }
         }
-        public bool IsExecutingInFFmpeg => StateInFFmepg == VideoStateInFFmepg.Executing;
+        public bool IsExecutingInFFmpeg => StateInFFmpeg == VideoStateInFFmpeg.Executing;
         public bool IsConvertAudio { get => isConvertAudio; set => Set(() => IsConvertAudio, ref isConvertAudio, value); }
         public AudioFormat ConvertAudioFormat { get => convertAudioFormat; set => Set(() => ConvertAudioFormat, ref convertAudioFormat, value); }
         /// <summary>
@@ -85,7 +85,7 @@ namespace FormatFactoryModel
         /// <summary>
         /// Whole seconds of the input converted so far.
         /// </summary>
-        public int RestTime { get => restTime; set => Set(() => RestTime, ref restTime, value); }
+        public int ConvertedSeconds { get => convertedSeconds; set => Set(() => ConvertedSeconds, ref convertedSeconds, value); }
         /// <summary>
         /// Items source of the row's format picker.
         /// </summary>

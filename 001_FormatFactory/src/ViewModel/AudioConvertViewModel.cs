@@ -152,7 +152,7 @@ namespace FormatFactory.ViewModel
         /// Only the visibility of the remaining-count display changes here. Invoke runs the
         /// notification on the UI dispatcher, whichever thread raises the account event.
         /// </summary>
-        private void DefaultAccount_VipPurchased(int arg1, string arg2, int arg3, string arg4, string arg5, bool arg6)
+        private void DefaultAccount_VipPurchased(int price, string currency, int vipType, string channel, string order, bool success)
         {
             Application.Current.Dispatcher.Invoke(delegate
             {
@@ -160,7 +160,7 @@ namespace FormatFactory.ViewModel
             });
         }
 
-        private void DefaultAccount_CurrentLoginStatusChanged(LoginStatus obj)
+        private void DefaultAccount_CurrentLoginStatusChanged(LoginStatus loginStatus)
         {
             Application.Current.Dispatcher.Invoke(delegate
             {
@@ -286,39 +286,37 @@ namespace FormatFactory.ViewModel
             blockProgramService.RegisterBlock("音频转换");
             // The list is queried again on every pass, not iterated as a snapshot, so files added
             // during an await are included.
-            while (AudioInfos.FirstOrDefault(v => v.StateInFFmepg == MediaInfo.VideoStateInFFmepg.NotExec) != null)
+            while (AudioInfos.FirstOrDefault(v => v.StateInFFmpeg == MediaInfo.VideoStateInFFmpeg.NotExec) != null)
             {
-                var audioInfo = AudioInfos.FirstOrDefault(v => v.StateInFFmepg == MediaInfo.VideoStateInFFmepg.NotExec);
+                var audioInfo = AudioInfos.FirstOrDefault(v => v.StateInFFmpeg == MediaInfo.VideoStateInFFmpeg.NotExec);
                 if (CanConvert)
                 {
                     if (File.Exists(audioInfo.FileInfo.FullName))
                     {
                         if (Directory.Exists(ExportCustomPath))
                         {
-                            var exportDirectory = ExportCustomPath;
                             // Drops the extension from the name: "song.mp3" becomes "song".
-                            var cleamName = audioInfo.FileInfo.Name.Replace(audioInfo.FileInfo.Extension, "");
+                            var cleanName = audioInfo.FileInfo.Name.Replace(audioInfo.FileInfo.Extension, "");
                             // An item not set to convert, or with no target format, ends as Error,
                             // so the loop moves on; a conversion below replaces this state.
-                            audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.Error;
+                            audioInfo.StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.Error;
 
                             if (audioInfo.IsConvertAudio == true)
                             {
                                 if (audioInfo.ConvertAudioFormat != null)
                                 {
-                                    var exportFullPath = CheckFileNames(exportDirectory, cleamName, audioInfo.ConvertAudioFormat.Name);
-                                    var newFormat = audioInfo.ConvertAudioFormat.Description;
+                                    var exportFullPath = CheckFileNames(ExportCustomPath, cleanName, audioInfo.ConvertAudioFormat.Name);
                                     var newDecodeFormat = audioInfo.ConvertAudioDecodeFormat ?? audioInfo.ConvertAudioFormat.ValidFormats[0].Name;
                                     var newSampleRate = audioInfo.ConvertAudioSampleRate;
                                     // Marked before the await, so this item is no longer NotExec
                                     // while FFmpeg runs.
-                                    audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.Executing;
+                                    audioInfo.StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.Executing;
                                     try
                                     {
                                         var ret = await FFmpegHelper.ConvertToAudioFormat(audioInfo.FileSourcePath, exportFullPath, audioInfo.ConvertAudioFormat.Name, newDecodeFormat, newSampleRate);
                                         if (ret)
                                         {
-                                            audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.OK;
+                                            audioInfo.StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.OK;
                                             if (File.Exists(exportFullPath))
                                             {
                                                 var open = new Process();
@@ -335,13 +333,13 @@ namespace FormatFactory.ViewModel
                                         else
                                         {
                                             toastService.Show("转换失败" + audioInfo.FileName, TimeSpan.FromSeconds(4));
-                                            audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.Error;
+                                            audioInfo.StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.Error;
                                         }
                                     }
                                     catch (Exception)
                                     {
                                         toastService.Show("转换失败" + audioInfo.FileName, TimeSpan.FromSeconds(4));
-                                        audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.Error;
+                                        audioInfo.StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.Error;
                                     }
 
                                 }
@@ -350,13 +348,13 @@ namespace FormatFactory.ViewModel
                         else
                         {
                             toastService.Show("保存路径不存在" + ExportCustomPath, TimeSpan.FromSeconds(4));
-                            audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.Error;
+                            audioInfo.StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.Error;
                         }
                     }
                     else
                     {
                         toastService.Show("文件不存在" + audioInfo.FileName, TimeSpan.FromSeconds(4));
-                        audioInfo.StateInFFmepg = MediaInfo.VideoStateInFFmepg.Error;
+                        audioInfo.StateInFFmpeg = MediaInfo.VideoStateInFFmpeg.Error;
                     }
                 }
                 else
@@ -381,7 +379,7 @@ namespace FormatFactory.ViewModel
             var exportFullPath = Path.Combine(directory, fileName + "_" + stringIndex + "." + suffixName);
             if (File.Exists(exportFullPath))
             {
-                return CheckFileNames(directory, fileName, suffixName, index += 1);
+                return CheckFileNames(directory, fileName, suffixName, index + 1);
             }
             return exportFullPath;
         }
@@ -397,14 +395,14 @@ namespace FormatFactory.ViewModel
                 // ToList takes a snapshot, because removing items while enumerating the live Where
                 // query would throw. Items still converting, or whose IsLoaded is false, stay in
                 // the list.
-                var notExect = AudioInfos.Where(v => v.IsExecutingInFFmpeg == false && v.IsLoaded == true).ToList();
-                foreach (var item in notExect)
+                var idleItems = AudioInfos.Where(v => v.IsExecutingInFFmpeg == false && v.IsLoaded == true).ToList();
+                foreach (var item in idleItems)
                 {
                     AudioInfos.Remove(item);
                 }
             }
         }
-        private void FFmpegHelper_OnProcessChanged(TimeSpan obj)
+        private void FFmpegHelper_OnProcessChanged(TimeSpan processedTime)
         {
             // ToList copies the list before searching it, and only the first item flagged as
             // executing gets the update. The cast truncates, so 12.9 seconds becomes 12.
@@ -413,7 +411,7 @@ namespace FormatFactory.ViewModel
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    video.RestTime = (int)obj.TotalSeconds;
+                    video.ConvertedSeconds = (int)processedTime.TotalSeconds;
                 });
             }
         }
