@@ -29,14 +29,14 @@ public class ComplaintTests
         using var server = StartStandIn(dir);
         var photo = new PhotoInfo { FileName = "shot.png", BinaryData = new byte[] { 0, 1, 2, 250, 255 } };
 
-        var reply = new MultipartRequest(server.Address + "/Statistics_branch/api/saveUserComplaints", Fields, new List<PhotoInfo> { photo }).run();
+        var reply = new MultipartRequest(server.Address + "/Statistics_branch/api/saveUserComplaints", Fields, new List<PhotoInfo> { photo }).Run();
 
         Assert.Equal("{\"code\":200}", reply);
         var saved = Assert.Single(Directory.GetDirectories(dir));
         Assert.Equal(Fields, JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(Path.Combine(saved, "complaint.json"))));
         Assert.Equal(photo.BinaryData, File.ReadAllBytes(Path.Combine(saved, "shot.png")));
 
-        var failed = new MultipartRequest("http://127.0.0.1:1/", Fields, new List<PhotoInfo>()).run();
+        var failed = new MultipartRequest("http://127.0.0.1:1/", Fields, new List<PhotoInfo>()).Run();
         Assert.False(string.IsNullOrEmpty(failed));
         Assert.DoesNotContain("200", failed);
     }

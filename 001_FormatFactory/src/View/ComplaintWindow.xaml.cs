@@ -88,7 +88,6 @@ namespace FormatFactory.View
         {
             // Only e.Key is checked: number-pad and top-row digit keys and the editing keys stay
             // unhandled, every other key is marked handled, and modifier keys are not considered.
-            TextBox textBox = sender as TextBox;
             // number pad 0~9
             if (e.Key >= Key.NumPad0 && e.Key <= Key.NumPad9) e.Handled = false;
             // digit row 0~9

@@ -3,7 +3,7 @@
  * most one photo, and submits everything as a multipart request to the feedback service. The
  * window registers itself through ComplaintLoadedCommand. After that, the view model reads and
  * writes the window's controls directly, so the window must be loaded before the text handlers or
- * SubmitMethods run. The two text-change actions keep IsPhoneNumber and IsHaveCussWord current,
+ * SubmitMethods run. The two text-change actions keep IsPhoneNumber and IsFreeOfCussWords current,
  * and SubmitMethods sends only when both allow it. A reply containing "200" hides the form and
  * shows the feedback panel, whose button closes the window.
  */
@@ -36,15 +36,15 @@ namespace FormatFactory.ViewModel
 {
     public class ComplaintsViewModel : ViewModelBase
     {
-        private string nowtiem;
+        private string nowTime;
         /// <summary>
         /// Holds the CreateTime of the most recently added photo as text. The setter raises no
         /// change notification.
         /// </summary>
-        public string NowTiem
+        public string NowTime
         {
-            get { return nowtiem; }
-            set { nowtiem = value; }
+            get { return nowTime; }
+            set { nowTime = value; }
         }
         private static string PhotoFormatFilePickerFilter = "Photo|*.png;*.jpg;*.bmp;*.jpeg;";
         /// <summary>
@@ -110,7 +110,7 @@ namespace FormatFactory.ViewModel
         /// True means no listed word was found. It starts true, so text that has never been checked
         /// passes that test.
         /// </summary>
-        private bool IsHaveCussWord = true;
+        private bool IsFreeOfCussWords = true;
 
         /// <summary>
         /// One word per resource line. Empty lines are dropped; an empty entry would otherwise
@@ -131,7 +131,7 @@ namespace FormatFactory.ViewModel
             SubmitCommand = new RelayCommand(SubmitMethods);
             UnderstandCommand = new RelayCommand(UnderstandMethods);
             TextChangedAction += TextChangedMethods;//电话号码正则
-            ComplaintTextChangedAction += () => ComplaintTextChangedMethods();//投诉内容文明用语
+            ComplaintTextChangedAction += ComplaintTextChangedMethods;//投诉内容文明用语
         }
         public void InitializeComplaintWindow(Window window)
         {
@@ -198,7 +198,7 @@ namespace FormatFactory.ViewModel
                             Application.Current.Dispatcher.Invoke(() =>
                             {
                                 Photos.Add(photo);
-                                NowTiem = photo.CreateTime.ToString();
+                                NowTime = photo.CreateTime.ToString();
                             });
                         }
                     }
@@ -239,7 +239,7 @@ namespace FormatFactory.ViewModel
             {
                 MessageBox.Show("请输入正确手机号");
             }
-            else if (!IsHaveCussWord)
+            else if (!IsFreeOfCussWords)
             {
                 MessageBox.Show("请文明用语");
             }
@@ -250,29 +250,27 @@ namespace FormatFactory.ViewModel
                     MessageBox.Show("投诉内容不能为空");
                     return;
                 }
-                List<PhotoInfo> photoInfo = new List<PhotoInfo>();
+                List<PhotoInfo> photos = new List<PhotoInfo>();
                 if (Photos != null)
                 {
                     foreach (var p in Photos)
                     {
-                        photoInfo.Add(p);
+                        photos.Add(p);
                     }
                 }
-                string appVersion = Assembly.GetExecutingAssembly().GetName().Version.ToString(3);
-                string channel = AppDomain.CurrentDomain.GetData("ChannelName").ToString();
-                Dictionary<string, object> Params = new Dictionary<string, object>();
-                Params.Add("appBundle", "windows.torlavex.formatfactory");
-                Params.Add("phoneNo", ComplaintsWindow.MobilePhoneText.Text);
-                Params.Add("orderNo", ComplaintsWindow.OrderNumber.Text);
+                Dictionary<string, object> parameters = new Dictionary<string, object>();
+                parameters.Add("appBundle", "windows.torlavex.formatfactory");
+                parameters.Add("phoneNo", ComplaintsWindow.MobilePhoneText.Text);
+                parameters.Add("orderNo", ComplaintsWindow.OrderNumber.Text);
                 // Sends an empty string when no account, user or ShowName is available.
-                Params.Add("userId", EasyPay.UserAccountHelper.DefaultAccount?.User?.ShowName==null ? "" : EasyPay.UserAccountHelper.DefaultAccount.User.ShowName);
-                Params.Add("reasons", ComplaintsWindow.ComplaintDetails.Text + "\r\n" + "版本号：" + Assembly.GetExecutingAssembly().GetName().Version.ToString(3) + "\r\n渠道：" + AppDomain.CurrentDomain.GetData("ChannelName").ToString());
-                Params.Add("systemType", "windows");
-                Params.Add("appName", "格式工厂");
-                MultipartRequest m = new MultipartRequest(Complaints_URL, Params, photoInfo);
-                var value = m.run();
+                parameters.Add("userId", EasyPay.UserAccountHelper.DefaultAccount?.User?.ShowName==null ? "" : EasyPay.UserAccountHelper.DefaultAccount.User.ShowName);
+                parameters.Add("reasons", ComplaintsWindow.ComplaintDetails.Text + "\r\n" + "版本号：" + Assembly.GetExecutingAssembly().GetName().Version.ToString(3) + "\r\n渠道：" + AppDomain.CurrentDomain.GetData("ChannelName").ToString());
+                parameters.Add("systemType", "windows");
+                parameters.Add("appName", "格式工厂");
+                MultipartRequest request = new MultipartRequest(Complaints_URL, parameters, photos);
+                var reply = request.Run();
                 // Success is judged only by the reply text containing "200" anywhere in it.
-                if (value.Contains("200"))
+                if (reply.Contains("200"))
                 {
                     Application.Current.Dispatcher.Invoke(() =>
                     {
@@ -346,14 +344,14 @@ namespace FormatFactory.ViewModel
                 if (ComplaintsWindow.ComplaintDetails.Text.Contains(item))
                 {
                     ComplaintsWindow.ComplaintDetailsBorder.BorderBrush = Brushes.Red;
-                    IsHaveCussWord = false;
+                    IsFreeOfCussWords = false;
                     return;
                 }
             }
             // Reached only when no listed word appears; the default border and the passing flag
             // are restored.
             ComplaintsWindow.ComplaintDetailsBorder.BorderBrush = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#D9D9D9"));
-            IsHaveCussWord = true;
+            IsFreeOfCussWords = true;
         }
         #endregion
     }
