@@ -29,7 +29,7 @@ namespace FormatFactory.View
         /// The picture being cropped. The constructor reads its source path, and Button_Click reads
         /// its pixel size, file name parts, GIF flag and output format.
         /// </summary>
-        private FormatFactoryModel.PictureInfo Picture1;
+        private FormatFactoryModel.PictureInfo pictureInfo;
 
         public double AngleNW;
         public double AngleNE;
@@ -81,23 +81,23 @@ namespace FormatFactory.View
         bool IsSE = false;
         bool IsNE = false;
         bool IsSW = false;
-        double test;
-        double rights;
+        double widthAtPress;
+        double rightAtPress;
         /// <summary>
         /// Drag anchor. A press sets it to the pointer snapped onto the grabbed edge, and each move
         /// step replaces it with the current pointer, so every step applies only the delta since
         /// the previous event.
         /// </summary>
-        Point justLeft;
+        Point dragAnchor;
         /// <summary>
         /// Selection edges in content coordinates, refreshed by ResizeMaskBorder. MouseDown snaps
         /// the anchor to them so grabbing a few units outside an edge does not make the selection
         /// jump.
         /// </summary>
-        double lefttest;
-        double righttest;
-        double toptest;
-        double bottomtest;
+        double selectionLeft;
+        double selectionRight;
+        double selectionTop;
+        double selectionBottom;
         /// <summary>
         /// Fixes the content area at 800 by 450. All clamping in the mouse handlers uses this area,
         /// and Button_Click scales against the window's actual size, which is the content's because
@@ -106,7 +106,7 @@ namespace FormatFactory.View
         public CropWindows(FormatFactoryModel.PictureInfo Picture)
         {
             InitializeComponent();
-            Picture1 = Picture;
+            pictureInfo = Picture;
             content.Width = 800;
             content.Height = 450;
             // FileSourcePath must be an absolute path or URI; otherwise the Uri constructor throws
@@ -147,49 +147,49 @@ namespace FormatFactory.View
                         startCapturing = e.GetPosition(this);//開始截圖座標
                         if (startCapturing.X == (content.Width - 1)) startCapturing.X = content.Width;
                         if (startCapturing.Y == (content.Height - 1)) startCapturing.Y = content.Height;
-                        test = SelectGrid.Width;
-                        rights = startCapturing.X + SelectGrid.Width;
+                        widthAtPress = SelectGrid.Width;
+                        rightAtPress = startCapturing.X + SelectGrid.Width;
                         // The anchor starts at the press point, then its coordinate along the
                         // grabbed edge is replaced by that edge's exact position. For example,
-                        // with the left edge at 100 and a press at X = 95, justLeft.X becomes 100,
+                        // with the left edge at 100 and a press at X = 95, dragAnchor.X becomes 100,
                         // and a first move to 90 widens the selection by 10. With no flag set, as
                         // for a move, the press point is kept because only deltas matter.
-                        justLeft = startCapturing;
+                        dragAnchor = startCapturing;
                         if (IsLeft)
                         {
-                            justLeft.X = lefttest;
+                            dragAnchor.X = selectionLeft;
                         }
                         else if (IsRight)
                         {
-                            justLeft.X = righttest;
+                            dragAnchor.X = selectionRight;
                         }
                         else if (IsTop)
                         {
-                            justLeft.Y = toptest;
+                            dragAnchor.Y = selectionTop;
                         }
                         else if (IsBottom)
                         {
-                            justLeft.Y = bottomtest;
+                            dragAnchor.Y = selectionBottom;
                         }
                         else if (IsNW)
                         {
-                            justLeft.X = lefttest;
-                            justLeft.Y = toptest;
+                            dragAnchor.X = selectionLeft;
+                            dragAnchor.Y = selectionTop;
                         }
                         else if (IsSE)
                         {
-                            justLeft.X = righttest;
-                            justLeft.Y = bottomtest;
+                            dragAnchor.X = selectionRight;
+                            dragAnchor.Y = selectionBottom;
                         }
                         else if (IsNE)
                         {
-                            justLeft.X = righttest;
-                            justLeft.Y = toptest;
+                            dragAnchor.X = selectionRight;
+                            dragAnchor.Y = selectionTop;
                         }
                         else if (IsSW)
                         {
-                            justLeft.X = lefttest;
-                            justLeft.Y = bottomtest;
+                            dragAnchor.X = selectionLeft;
+                            dragAnchor.Y = selectionBottom;
                         }
                     }
                 }
@@ -435,8 +435,8 @@ namespace FormatFactory.View
                 // event, then clamped so the whole rectangle stays in the content. For example,
                 // left 100, anchor X 150 and pointer 170 give x1 = 120.
                 endCapturing = e.GetPosition(this);
-                 var x1 = originallyLeft + (endCapturing.X - justLeft.X);
-                var y1 = originallyTop + (endCapturing.Y - justLeft.Y);
+                 var x1 = originallyLeft + (endCapturing.X - dragAnchor.X);
+                var y1 = originallyTop + (endCapturing.Y - dragAnchor.Y);
                 if (x1 <= 0)
                 {
                     x1 = 0;
@@ -478,7 +478,7 @@ namespace FormatFactory.View
                 Canvas.SetTop(SelectGrid, y1);
                 originallyLeft = x1;
                 originallyTop = y1;
-                justLeft = endCapturing;
+                dragAnchor = endCapturing;
                 ResizeMaskBorder();
                 RepositionSizeLabel();
             }
@@ -501,7 +501,7 @@ namespace FormatFactory.View
                         {
                             endCapturing.X = 0;
                         }
-                        var x1 = justLeft.X - endCapturing.X;
+                        var x1 = dragAnchor.X - endCapturing.X;
                         if (endCapturing.X > content.ActualWidth)
                         {
                             x1 = SelectGrid.Width - content.ActualWidth;
@@ -509,8 +509,8 @@ namespace FormatFactory.View
                         }
                         // The width never drops below 1 unit, however far the edge is dragged.
                         SelectGrid.Width = SelectGrid.Width + x1 > 0 ? SelectGrid.Width + x1 : 1;
-                        Canvas.SetLeft(SelectGrid, justLeft.X - x1 <= content.ActualWidth ? justLeft.X - x1 : content.ActualWidth);
-                        justLeft = endCapturing;
+                        Canvas.SetLeft(SelectGrid, dragAnchor.X - x1 <= content.ActualWidth ? dragAnchor.X - x1 : content.ActualWidth);
+                        dragAnchor = endCapturing;
                         ResizeMaskBorder();
                         RepositionSizeLabel();
                     }
@@ -527,7 +527,7 @@ namespace FormatFactory.View
                     // Right edge: the width grows by the pointer's move to the right. At or past
                     // the right border, the width is set to reach exactly that border and the
                     // pointer is held there.
-                    var x1 = endCapturing.X - justLeft.X;
+                    var x1 = endCapturing.X - dragAnchor.X;
                     if (endCapturing.X >= content.ActualWidth)
                     {
                         x1 = 0;
@@ -537,15 +537,15 @@ namespace FormatFactory.View
                     // When the anchor is at or left of the selection's left side, the step is
                     // ignored, so dragging the right edge across the left one leaves the width
                     // unchanged.
-                    if (Canvas.GetLeft(SelectGrid) >= justLeft.X)
+                    if (Canvas.GetLeft(SelectGrid) >= dragAnchor.X)
                     {
                         x1 = 0;
                     }
                     // The grid's left is already set, and a Canvas lays a child out by Left when
                     // both Left and Right are set, so the visible change comes from Width.
-                    Canvas.SetRight(SelectGrid, justLeft.X + x1 <= content.ActualWidth ? justLeft.X + x1 : content.ActualWidth);
+                    Canvas.SetRight(SelectGrid, dragAnchor.X + x1 <= content.ActualWidth ? dragAnchor.X + x1 : content.ActualWidth);
                     SelectGrid.Width = SelectGrid.Width + x1 > 0 ? SelectGrid.Width + x1 : 1;
-                    justLeft = endCapturing;
+                    dragAnchor = endCapturing;
                     ResizeMaskBorder();
                     RepositionSizeLabel();
                 }
@@ -562,15 +562,15 @@ namespace FormatFactory.View
                     }
                     // Top edge works like the left edge on the Y axis. For example, top 50, height
                     // 100 and pointer 50 to 40 give y1 = 10, height 110 and top 40.
-                    var y1 = justLeft.Y - endCapturing.Y;
+                    var y1 = dragAnchor.Y - endCapturing.Y;
                     if (endCapturing.Y > content.ActualHeight)
                     {
                         y1 = SelectGrid.Height - content.ActualHeight;
                         endCapturing.Y = content.ActualHeight;
                     }
                     SelectGrid.Height = SelectGrid.Height + y1 > 0 ? SelectGrid.Height + y1 : 1;
-                    Canvas.SetTop(SelectGrid, justLeft.Y - y1 <= content.ActualHeight ? justLeft.Y - y1 : content.ActualHeight);
-                    justLeft = endCapturing;
+                    Canvas.SetTop(SelectGrid, dragAnchor.Y - y1 <= content.ActualHeight ? dragAnchor.Y - y1 : content.ActualHeight);
+                    dragAnchor = endCapturing;
                     ResizeMaskBorder();
                     RepositionSizeLabel();
                 }
@@ -579,7 +579,7 @@ namespace FormatFactory.View
                     // Bottom edge works like the right edge on the Y axis: the height grows by the
                     // pointer's downward move and, at the bottom border, is set to reach exactly
                     // that border.
-                    var y1 = endCapturing.Y - justLeft.Y;
+                    var y1 = endCapturing.Y - dragAnchor.Y;
                     if (endCapturing.Y >= content.ActualHeight)
                     {
                         y1 = 0;
@@ -588,13 +588,13 @@ namespace FormatFactory.View
                     }
                     // An anchor at or above the selection's top makes the step a no-op, so the
                     // bottom edge cannot be dragged across the top.
-                    if (Canvas.GetTop(SelectGrid) >= justLeft.Y)
+                    if (Canvas.GetTop(SelectGrid) >= dragAnchor.Y)
                     {
                         y1 = 0;
                     }
-                    Canvas.SetRight(SelectGrid, justLeft.Y + y1 <= content.ActualHeight ? justLeft.Y + y1 : content.ActualHeight);
+                    Canvas.SetRight(SelectGrid, dragAnchor.Y + y1 <= content.ActualHeight ? dragAnchor.Y + y1 : content.ActualHeight);
                     SelectGrid.Height = SelectGrid.Height + y1 > 0 ? SelectGrid.Height + y1 : 1;
-                    justLeft = endCapturing;
+                    dragAnchor = endCapturing;
                     ResizeMaskBorder();
                     RepositionSizeLabel();
                 }
@@ -615,8 +615,8 @@ namespace FormatFactory.View
                     {
                         endCapturing.X = 0;
                     }
-                    var x1 = justLeft.X - endCapturing.X;
-                    var y1 = justLeft.Y - endCapturing.Y;
+                    var x1 = dragAnchor.X - endCapturing.X;
+                    var y1 = dragAnchor.Y - endCapturing.Y;
                     if (endCapturing.X > content.ActualWidth)
                     {
                         x1 = SelectGrid.Width - content.ActualWidth;
@@ -628,10 +628,10 @@ namespace FormatFactory.View
                         endCapturing.Y = content.ActualHeight;
                     }
                     SelectGrid.Width = SelectGrid.Width + x1 > 0 ? SelectGrid.Width + x1 : 1;
-                    Canvas.SetLeft(SelectGrid, justLeft.X - x1 <= content.ActualWidth ? justLeft.X - x1 : content.ActualWidth);
+                    Canvas.SetLeft(SelectGrid, dragAnchor.X - x1 <= content.ActualWidth ? dragAnchor.X - x1 : content.ActualWidth);
                     SelectGrid.Height = SelectGrid.Height + y1 > 0 ? SelectGrid.Height + y1 : 1;
-                    Canvas.SetTop(SelectGrid, justLeft.Y - y1 <= content.ActualHeight ? justLeft.Y - y1 : content.ActualHeight);
-                    justLeft = endCapturing;
+                    Canvas.SetTop(SelectGrid, dragAnchor.Y - y1 <= content.ActualHeight ? dragAnchor.Y - y1 : content.ActualHeight);
+                    dragAnchor = endCapturing;
                     ResizeMaskBorder();
                     RepositionSizeLabel();
                 }
@@ -639,15 +639,15 @@ namespace FormatFactory.View
                 {
                     // SE corner applies the right-edge rule to X and the bottom-edge rule to Y,
                     // each with its own no-op check.
-                    var x1 = endCapturing.X - justLeft.X;
-                    var y1 = endCapturing.Y - justLeft.Y;
+                    var x1 = endCapturing.X - dragAnchor.X;
+                    var y1 = endCapturing.Y - dragAnchor.Y;
                     if (endCapturing.X >= content.ActualWidth)
                     {
                         x1 = 0;
                         SelectGrid.Width = content.ActualWidth - Canvas.GetLeft(SelectGrid);
                         endCapturing.X = content.ActualWidth;
                     }
-                    if (Canvas.GetLeft(SelectGrid) >= justLeft.X)
+                    if (Canvas.GetLeft(SelectGrid) >= dragAnchor.X)
                     {
                         x1 = 0;
                     }
@@ -657,15 +657,15 @@ namespace FormatFactory.View
                         SelectGrid.Height = content.ActualHeight - Canvas.GetTop(SelectGrid);
                         endCapturing.Y = content.ActualHeight;
                     }
-                    if (Canvas.GetTop(SelectGrid) >= justLeft.Y)
+                    if (Canvas.GetTop(SelectGrid) >= dragAnchor.Y)
                     {
                         y1 = 0;
                     }
-                    Canvas.SetRight(SelectGrid, justLeft.X + x1 <= content.ActualWidth ? justLeft.X + x1 : content.ActualWidth);
+                    Canvas.SetRight(SelectGrid, dragAnchor.X + x1 <= content.ActualWidth ? dragAnchor.X + x1 : content.ActualWidth);
                     SelectGrid.Width = SelectGrid.Width + x1 > 0 ? SelectGrid.Width + x1 : 1;
-                    Canvas.SetBottom(SelectGrid, justLeft.Y + y1 <= content.ActualHeight ? justLeft.Y + y1 : content.ActualHeight);
+                    Canvas.SetBottom(SelectGrid, dragAnchor.Y + y1 <= content.ActualHeight ? dragAnchor.Y + y1 : content.ActualHeight);
                     SelectGrid.Height = SelectGrid.Height + y1 > 0 ? SelectGrid.Height + y1 : 1;
-                    justLeft = endCapturing;
+                    dragAnchor = endCapturing;
                     ResizeMaskBorder();
                     RepositionSizeLabel();
                 }
@@ -681,8 +681,8 @@ namespace FormatFactory.View
                     {
                         endCapturing.Y = 0;
                     }
-                    var y1 = justLeft.Y - endCapturing.Y;
-                    var x1 = endCapturing.X - justLeft.X;
+                    var y1 = dragAnchor.Y - endCapturing.Y;
+                    var x1 = endCapturing.X - dragAnchor.X;
                     if (endCapturing.X >= content.ActualWidth)
                     {
                         x1 = 0;
@@ -694,15 +694,15 @@ namespace FormatFactory.View
                         y1 = SelectGrid.Height - content.ActualHeight;
                         endCapturing.Y = content.ActualHeight;
                     }
-                    if (Canvas.GetLeft(SelectGrid) >= justLeft.X)
+                    if (Canvas.GetLeft(SelectGrid) >= dragAnchor.X)
                     {
                         x1 = 0;
                     }
-                    Canvas.SetRight(SelectGrid, justLeft.X + x1 <= content.ActualWidth ? justLeft.X + x1 : content.ActualWidth);
+                    Canvas.SetRight(SelectGrid, dragAnchor.X + x1 <= content.ActualWidth ? dragAnchor.X + x1 : content.ActualWidth);
                     SelectGrid.Width = SelectGrid.Width + x1 > 0 ? SelectGrid.Width + x1 : 1;
                     SelectGrid.Height = SelectGrid.Height + y1 > 0 ? SelectGrid.Height + y1 : 1;
-                    Canvas.SetTop(SelectGrid, justLeft.Y - y1 <= content.ActualHeight ? justLeft.Y - y1 : content.ActualHeight);
-                    justLeft = endCapturing;
+                    Canvas.SetTop(SelectGrid, dragAnchor.Y - y1 <= content.ActualHeight ? dragAnchor.Y - y1 : content.ActualHeight);
+                    dragAnchor = endCapturing;
                     ResizeMaskBorder();
                     RepositionSizeLabel();
                 }
@@ -713,28 +713,28 @@ namespace FormatFactory.View
                     {
                         endCapturing.X = 0;
                     }
-                    var x1 = justLeft.X - endCapturing.X;
+                    var x1 = dragAnchor.X - endCapturing.X;
                     if (endCapturing.X > content.ActualWidth)
                     {
                         x1 = SelectGrid.Width - content.ActualWidth;
                         endCapturing.X = content.ActualWidth;
                     }
-                    var y1 = endCapturing.Y - justLeft.Y;
+                    var y1 = endCapturing.Y - dragAnchor.Y;
                     if (endCapturing.Y >= content.ActualHeight)
                     {
                         y1 = 0;
                         SelectGrid.Height = content.ActualHeight - Canvas.GetTop(SelectGrid);
                         endCapturing.Y = content.ActualHeight;
                     }
-                    if (Canvas.GetTop(SelectGrid) >= justLeft.Y)
+                    if (Canvas.GetTop(SelectGrid) >= dragAnchor.Y)
                     {
                         y1 = 0;
                     }
                     SelectGrid.Width = SelectGrid.Width + x1 > 0 ? SelectGrid.Width + x1 : 1;
-                    Canvas.SetLeft(SelectGrid, justLeft.X - x1 <= content.ActualWidth ? justLeft.X - x1 : content.ActualWidth);
-                    Canvas.SetBottom(SelectGrid, justLeft.Y + y1 <= content.ActualHeight ? justLeft.Y + y1 : content.ActualHeight);
+                    Canvas.SetLeft(SelectGrid, dragAnchor.X - x1 <= content.ActualWidth ? dragAnchor.X - x1 : content.ActualWidth);
+                    Canvas.SetBottom(SelectGrid, dragAnchor.Y + y1 <= content.ActualHeight ? dragAnchor.Y + y1 : content.ActualHeight);
                     SelectGrid.Height = SelectGrid.Height + y1 > 0 ? SelectGrid.Height + y1 : 1;
-                    justLeft = endCapturing;
+                    dragAnchor = endCapturing;
                     ResizeMaskBorder();
                     RepositionSizeLabel();
                 }
@@ -763,7 +763,7 @@ namespace FormatFactory.View
         /// <summary>
         /// The mask covers the whole content area, and each border side is as thick as the space
         /// outside the selection on that side. For example, with content 800 by 450 and a selection
-        /// at 100,50 sized 200 by 100, the thickness is 100,50,500,300 and righttest is 300.
+        /// at 100,50 sized 200 by 100, the thickness is 100,50,500,300 and selectionRight is 300.
         /// </summary>
         private void ResizeMaskBorder()
         {
@@ -775,10 +775,10 @@ namespace FormatFactory.View
             var right = Math.Max(content.Width - left - SelectGrid.Width, 0);
             var bottom = Math.Max(content.Height - top - SelectGrid.Height, 0);
             // These edge coordinates are what MouseDown snaps the anchor to on the next press.
-            lefttest = left;
-            righttest = content.ActualWidth - right;
-            toptest = top;
-            bottomtest = content.ActualHeight - bottom;
+            selectionLeft = left;
+            selectionRight = content.ActualWidth - right;
+            selectionTop = top;
+            selectionBottom = content.ActualHeight - bottom;
             MaskBorder.BorderThickness = new Thickness(left, top, right, bottom);
         }
 
@@ -891,15 +891,15 @@ namespace FormatFactory.View
         {
             try
             {
-                var scaleWidth = Picture1.PictureWidth / ActualWidth;
-                var scaleHeight = Picture1.PictureHeight / ActualHeight;
+                var scaleWidth = pictureInfo.PictureWidth / ActualWidth;
+                var scaleHeight = pictureInfo.PictureHeight / ActualHeight;
                 // Replace removes every occurrence of the extension text from the name, so
                 // "photo.png" becomes "photo".
-                var filename = Picture1.FileInfo.Name.Replace(Picture1.FileInfo.Extension, "");
-                var directory = Picture1.FileInfo.DirectoryName;
-                if (!Picture1.IsGifFile)
+                var filename = pictureInfo.FileInfo.Name.Replace(pictureInfo.FileInfo.Extension, "");
+                var directory = pictureInfo.FileInfo.DirectoryName;
+                if (!pictureInfo.IsGifFile)
                 {
-                    using (var Picture = new ImageMagick.MagickImage(Picture1.FileSourcePath))
+                    using (var Picture = new ImageMagick.MagickImage(pictureInfo.FileSourcePath))
                     {
                         // The int casts truncate toward zero, so the crop can be up to one pixel
                         // smaller than the scaled selection.
@@ -910,7 +910,7 @@ namespace FormatFactory.View
                         var onlyFileName = filename.TrimEnd('_');
                         // Still images take the extension of the chosen conversion format, and
                         // Magick.NET picks the encoder from the written file's extension.
-                        var finalName = CheckFileNames(directory, onlyFileName + "_" + ((int)(SelectGrid.ActualWidth * scaleWidth)).ToString() + "x" + ((int)(SelectGrid.ActualHeight * scaleHeight)).ToString(), Picture1.ConvertPictureFormat.Name);
+                        var finalName = CheckFileNames(directory, onlyFileName + "_" + ((int)(SelectGrid.ActualWidth * scaleWidth)).ToString() + "x" + ((int)(SelectGrid.ActualHeight * scaleHeight)).ToString(), pictureInfo.ConvertPictureFormat.Name);
                         Picture.Write(finalName);
                         Process process = new Process();
                         process.StartInfo.FileName = "explorer";
@@ -923,7 +923,7 @@ namespace FormatFactory.View
                 }
                 else
                 {
-                    using (var Gif = new ImageMagick.MagickImageCollection(Picture1.FileSourcePath))
+                    using (var Gif = new ImageMagick.MagickImageCollection(pictureInfo.FileSourcePath))
                     {
                         // Coalesce expands every frame to the full canvas size, so the same crop
                         // rectangle lands at the same place in each frame.
@@ -935,7 +935,7 @@ namespace FormatFactory.View
                         }
                         var onlyFileName = filename.TrimEnd('_');
                         // Animated output keeps the source file's extension.
-                        var finalName = CheckFileNames(directory, onlyFileName + "_" + ((int)(SelectGrid.ActualWidth * scaleWidth)).ToString() + "x" + ((int)(SelectGrid.ActualHeight * scaleHeight)).ToString(), Picture1.FileExtension);
+                        var finalName = CheckFileNames(directory, onlyFileName + "_" + ((int)(SelectGrid.ActualWidth * scaleWidth)).ToString() + "x" + ((int)(SelectGrid.ActualHeight * scaleHeight)).ToString(), pictureInfo.FileExtension);
                         Gif.Write(finalName);
                         Process process = new Process();
                         process.StartInfo.FileName = "explorer";
@@ -968,14 +968,14 @@ namespace FormatFactory.View
         /// </summary>
         public string CheckFileNames(string directory, string fileName, string suffixName, int index = 0)
         {
-            var _index = index == 0 ? "" : "-" + index.ToString();
-            var critearia = Path.Combine(directory, fileName + _index + "." + suffixName);
+            var stringIndex = index == 0 ? "" : "-" + index.ToString();
+            var exportFullPath = Path.Combine(directory, fileName + stringIndex + "." + suffixName);
             //如果存在，名称对数字+1，在依次判断。
-            if (File.Exists(critearia))
+            if (File.Exists(exportFullPath))
             {
-                return CheckFileNames(directory, fileName, suffixName, index = index+1);
+                return CheckFileNames(directory, fileName, suffixName, index + 1);
             }
-            return critearia;
+            return exportFullPath;
         }
 
         /// <summary>
