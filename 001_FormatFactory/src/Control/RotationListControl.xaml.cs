@@ -41,9 +41,9 @@ namespace FormatFactory.Control
         private ThicknessAnimation Next_marginAnimation = new ThicknessAnimation();
         private DispatcherTimer dispatcherTimer = new DispatcherTimer();
         /// <summary>
-        /// The length of vs sets the number of dots and the point where Index wraps back to 0.
+        /// The length of gifPaths sets the number of dots and the point where Index wraps back to 0.
         /// </summary>
-        private string[] vs = new List<string>() { "/img/合成_1.gif", "/img/合成_2.gif", "/img/合成_3.gif", "/img/合成_4.gif", "/img/合成_5.gif" }.ToArray();
+        private string[] gifPaths = { "/img/合成_1.gif", "/img/合成_2.gif", "/img/合成_3.gif", "/img/合成_4.gif", "/img/合成_5.gif" };
         private Binding imgbing = new Binding("MaxIma");
 
         public RotationListControl()
@@ -71,23 +71,23 @@ namespace FormatFactory.Control
 
             // At construction preindex and Index are both 0, so both images show the first GIF and
             // no slide runs.
-            BitmapImage one_source1 = new BitmapImage();
-            one_source1.BeginInit();
-            one_source1.UriSource = new Uri(this.vs[preindex], UriKind.Relative);
-            one_source1.EndInit();
-            ImageBehavior.SetAnimatedSource(one_img, one_source1);
+            BitmapImage previousGif = new BitmapImage();
+            previousGif.BeginInit();
+            previousGif.UriSource = new Uri(this.gifPaths[preindex], UriKind.Relative);
+            previousGif.EndInit();
+            ImageBehavior.SetAnimatedSource(one_img, previousGif);
 
 
-            BitmapImage one_uri2 = new BitmapImage();
-            one_uri2.BeginInit();
-            one_uri2.UriSource = new Uri(vs[Index], UriKind.Relative);
-            one_uri2.EndInit();
-            ImageBehavior.SetAnimatedSource(two_img, one_uri2);
+            BitmapImage currentGif = new BitmapImage();
+            currentGif.BeginInit();
+            currentGif.UriSource = new Uri(gifPaths[Index], UriKind.Relative);
+            currentGif.EndInit();
+            ImageBehavior.SetAnimatedSource(two_img, currentGif);
 
 
             // One empty item per path; RotationDotItemStyle draws each as a dot that turns white
             // when selected.
-            for (int i = 0; i < vs.Length; i++)
+            for (int i = 0; i < gifPaths.Length; i++)
             {
 
                 this.PART_ListBox.Items.Add(new ListBoxItem
@@ -97,11 +97,11 @@ namespace FormatFactory.Control
             }
             // A two-way binding, so the highlighted dot follows Index and selecting a dot writes
             // Index.
-            Binding config = new Binding();
-            config.Path = new PropertyPath("Index");
-            config.Source = this;
-            config.Mode = BindingMode.TwoWay;
-            this.PART_ListBox.SetBinding(ListBox.SelectedIndexProperty, config);
+            Binding indexBinding = new Binding();
+            indexBinding.Path = new PropertyPath("Index");
+            indexBinding.Source = this;
+            indexBinding.Mode = BindingMode.TwoWay;
+            this.PART_ListBox.SetBinding(ListBox.SelectedIndexProperty, indexBinding);
 
         }
 
@@ -127,7 +127,7 @@ namespace FormatFactory.Control
                 preindex = _Index;
                 // With five paths, Index 4 stepping to 5 stores 0, with preindex 4, so the last
                 // GIF slides out and the first slides in.
-                if (value < vs.Count())
+                if (value < gifPaths.Count())
                 {
                     _Index = value;
                 }
@@ -145,26 +145,26 @@ namespace FormatFactory.Control
         {
             try
             {
-                // Guards the vs lookups below against an empty path list.
-                if (vs.Count() == 0)
+                // Guards the gifPaths lookups below against an empty path list.
+                if (gifPaths.Count() == 0)
                     return;
-                Binding config = new Binding();
-                config.Path = new PropertyPath("Index");
-                config.Source = this;
-                config.Mode = BindingMode.TwoWay;
-                this.PART_ListBox.SetBinding(ListBox.SelectedIndexProperty, config);
-                BitmapImage one_source1 = new BitmapImage();
-                one_source1.BeginInit();
-                one_source1.UriSource = new Uri(this.vs[preindex], UriKind.Relative);
-                one_source1.EndInit();
-                ImageBehavior.SetAnimatedSource(one_img, one_source1);
+                Binding indexBinding = new Binding();
+                indexBinding.Path = new PropertyPath("Index");
+                indexBinding.Source = this;
+                indexBinding.Mode = BindingMode.TwoWay;
+                this.PART_ListBox.SetBinding(ListBox.SelectedIndexProperty, indexBinding);
+                BitmapImage previousGif = new BitmapImage();
+                previousGif.BeginInit();
+                previousGif.UriSource = new Uri(this.gifPaths[preindex], UriKind.Relative);
+                previousGif.EndInit();
+                ImageBehavior.SetAnimatedSource(one_img, previousGif);
 
 
-                BitmapImage one_uri2 = new BitmapImage();
-                one_uri2.BeginInit();
-                one_uri2.UriSource = new Uri(vs[Index], UriKind.Relative);
-                one_uri2.EndInit();
-                ImageBehavior.SetAnimatedSource(two_img, one_uri2);
+                BitmapImage currentGif = new BitmapImage();
+                currentGif.BeginInit();
+                currentGif.UriSource = new Uri(gifPaths[Index], UriKind.Relative);
+                currentGif.EndInit();
+                ImageBehavior.SetAnimatedSource(two_img, currentGif);
                 // Starts the slide only after both images hold their new sources.
                 dhStart();
             }
