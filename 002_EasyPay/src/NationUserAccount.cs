@@ -25,7 +25,7 @@ namespace EasyPay
         #region URL
         private Window window;
         private WebBrowser webBrowser;
-        private Uri redirectUlr;
+        private Uri redirectUrl;
         protected string LoginURL
         {
             get
@@ -77,9 +77,9 @@ namespace EasyPay
             }
         }
 
-        private bool GetWeChatUserKeyByUserID(string userID)
+        private bool GetWeChatUserKeyByCode(string code)
         {
-            var request = new RestRequest(AddParamToURL(Properties.Settings.Default.WechatTokenUrl + "?grant_type=authorization_code", new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID), new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret), new KeyValuePair<string, string>("code", userID)));
+            var request = new RestRequest(AddParamToURL(Properties.Settings.Default.WechatTokenUrl + "?grant_type=authorization_code", new KeyValuePair<string, string>("appid", AccountConfig.WeChatLogin_WebURL_Arg_APPID), new KeyValuePair<string, string>("secret", AccountConfig.WeChatLogin_AUTHURL_Arg_Secret), new KeyValuePair<string, string>("code", code)));
             request.OnBeforeDeserialization = resp => { resp.ContentType = "application/json"; };
             var result = this.restClient.Get<WechatLoginJsonModel>(request);
             var weChatLoginInfo = result.Data;
@@ -97,13 +97,13 @@ namespace EasyPay
             OpenLoginWeb(LoginURL);
             return Task.Run<bool>(() =>
             {
-                if (redirectUlr == null)
+                if (redirectUrl == null)
                 {
                     this.CurrentLoginStatus = LoginStatus.Fail;
                     return false;
                 }
-                bool result = this.GetUserInfoByRedirectURL(redirectUlr);
-                redirectUlr = null;
+                bool result = this.GetUserInfoByRedirectURL(redirectUrl);
+                redirectUrl = null;
                 if (result)
                 {
                     this.CurrentLoginStatus = LoginStatus.Suc;
@@ -233,8 +233,7 @@ namespace EasyPay
             {
                 sb.Append("&" + item.Key + "=" + item.Value);
             }
-            string url = URL + sb.ToString();
-            return url;
+            return URL + sb.ToString();
         }
 
         private void WebBrowser_Navigated(object sender, NavigationEventArgs e)
@@ -247,7 +246,7 @@ namespace EasyPay
         {
             if (NavigationURLIsMatch(e.Uri))
             {
-                this.redirectUlr = e.Uri;
+                this.redirectUrl = e.Uri;
                 if (!window.DialogResult.HasValue)
                 {
                     window.DialogResult = true;
@@ -331,8 +330,7 @@ namespace EasyPay
         #region 购买
         public override Task<PayResult> Purchase(PrivilegeItem privilegeItem)
         {
-            var usertype = GetPayType();
-            return Purchase(privilegeItem, usertype);
+            return Purchase(privilegeItem, GetPayType());
         }
 
         private Task<PayResult> Purchase(PrivilegeItem privilegeItem, LoginType payType)
@@ -414,14 +412,14 @@ namespace EasyPay
             LocalDataFactory.GetLocalDataByCurrentEnv().SetValue("falseName", falseUserName);
         }
 
-        protected string GetPurchaseQRCode(PrivilegeItem privilegeItem, LoginType userAccountType)
+        protected string GetPurchaseQRCode(PrivilegeItem privilegeItem, LoginType payType)
         {
             var current = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
 
             var installTime = UserAccountHelper.FirstLaunchTime + "-" + current.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss");
             var payUserName = this.ChangedChannelName();
             //联想版
-            if (UserAccountHelper.CurrentLoginWay == Enums.LoginWay.EvritraSDK && userAccountType == LoginType.Wechat)
+            if (UserAccountHelper.CurrentLoginWay == Enums.LoginWay.EvritraSDK && payType == LoginType.Wechat)
             {
                 var request = new RestRequest(AccountConfig.CreatePaymentUrl, Method.POST, DataFormat.Json);
                 var createPaymentModel = new CreatePaymentModel
@@ -460,7 +458,7 @@ namespace EasyPay
 
             var requestModel = LantanexJsonModel.GetPayQRCodeModel(userName, price, subject, vipType);
             var url = string.Empty;
-            if (userAccountType == LoginType.Wechat)
+            if (payType == LoginType.Wechat)
             {
                 requestModel.attach = installTime;
                 url = Properties.Settings.Default.PayServiceBaseUrl + "/appPay/api/weixin/order/getQrCode";
@@ -476,7 +474,7 @@ namespace EasyPay
             var result1 = this.restClient.Post<LantanexWrapPurchaseJsonModel>(request1);
             if (IsResultOK(result1))
             {
-                if (userAccountType == LoginType.Wechat)
+                if (payType == LoginType.Wechat)
                 {
                     OrderNo = result1.Data.data.outTradeId;
                 }
@@ -550,7 +548,7 @@ namespace EasyPay
             if (this.LoginType == LoginType.Wechat)
             {
                 var code = Get3rdUserPrimaryKeyValueByName(URL, "code");
-                if (code != null && GetWeChatUserKeyByUserID(code))
+                if (code != null && GetWeChatUserKeyByCode(code))
                 {
                     var requestModel = LantanexJsonModel.GetWechatUserInfoModel(userKey);
                     return GetUserInfo(requestModel);
@@ -568,7 +566,7 @@ namespace EasyPay
             return false;
         }
 
-        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string PrimayKeyName)
+        protected string Get3rdUserPrimaryKeyValueByName(Uri URL, string primaryKeyName)
         {
             var result = URL.Query.Replace("?", "").Split('&').FirstOrDefault(v =>
             {
@@ -577,7 +575,7 @@ namespace EasyPay
                     var kv = v.Split('=');
                     if (kv.Length == 2)
                     {
-                        if (kv[0].Equals(PrimayKeyName, StringComparison.OrdinalIgnoreCase))
+                        if (kv[0].Equals(primaryKeyName, StringComparison.OrdinalIgnoreCase))
                         {
                             return true;
                         }

@@ -63,13 +63,11 @@ namespace EasyPay
                 }
             }
             byte[] content = System.Text.Encoding.UTF8.GetBytes(sb.ToString().TrimEnd('&'));
-            string sign;
             using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
             {
                 rsa.FromXmlString(PrivateKeyJavaToDotNet(privateKey));
                 content = rsa.SignData(content, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
-                sign = Convert.ToBase64String(content);
-                return sign;
+                return Convert.ToBase64String(content);
             }
         }
     }

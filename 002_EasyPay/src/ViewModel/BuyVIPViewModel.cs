@@ -566,7 +566,7 @@ namespace EasyPay.ViewModel
                                 case 7:
                                     title = GetI18NString("VIP_Week");
                                     break;
-                                case 13:
+                                case PrivilegeItem.PermanentVIPType:
                                     title = GetI18NString("VIP_Fever");
                                     break;
                             }

@@ -65,7 +65,7 @@ namespace EasyPay.ViewModel
         public object Result { get; set; }
         public Action CloseAction { get; set; }
         #endregion
-        #region 属性ding 
+        #region 属性
         bool isShowProgressBar;
         /// <summary>
         /// 是否显示进度条
